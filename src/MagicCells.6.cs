@@ -173,7 +173,7 @@ namespace MagicCells
 
 
 
-				XPathNavigator navqualifyMeasure = nav.SelectSingleNode("QualifyMeasure");
+				XPathNavigator navqualifyMeasure = nav.SelectSingleNode("MagicMeasure[@ID = \"QualifyMeasure\"]");
 				if(navqualifyMeasure != null)
 				{
 					qualifyMeasure = new MagicMeasure();
@@ -201,7 +201,7 @@ namespace MagicCells
 					qualifyOperator = navqualifyOperator.Value;
 				}
 
-				XPathNavigator navqualifySubtotals = nav.SelectSingleNode("QualifySubtotals");
+				XPathNavigator navqualifySubtotals = nav.SelectSingleNode("qualifySubtotals");
 				if(navqualifySubtotals != null)
 				{
 					qualifySubtotals = bool.Parse(navqualifySubtotals.Value);
@@ -237,7 +237,7 @@ namespace MagicCells
 					magicRows.Add(magicRow);
 				}
 
-				iter = nav.Select("MagicRows/MagicRowUsed");
+				iter = nav.Select("MagicRowsUsed/MagicRow");
 				while(iter.MoveNext())
 				{
 					MagicRow magicRowUsed = new MagicRow();
@@ -491,14 +491,6 @@ namespace MagicCells
 
                         info.Text = ThisAddIn.str("Loading ...");
                     }
-				}
-
-
-
-				if(navTreenodes != null)
-				{
-					int iCount = int.Parse(navTreenodes.Value);
-					levelranges = new LevelRangeInfo[iCount];
 				}
 
 

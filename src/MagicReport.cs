@@ -78,11 +78,11 @@ namespace MagicCells
             {
                 // The path is built by plain concatenation, so a report name that holds path
                 // separators reaches outside the reports folder.
-                document = LoadDocument(settings.location + @"\reports\custom\" + report + ".xml");
+                document = LoadDocument(settings.location + @"\Reports\Custom\" + report + ".xml");
             }
             else
             {
-                document = LoadDocument(settings.location + @"\reports\" + report + ".xml");
+                document = LoadDocument(settings.location + @"\Reports\" + report + ".xml");
             }
             //	Begin lezen report
             string filereport;

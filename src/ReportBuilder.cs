@@ -146,7 +146,7 @@ namespace MagicCells
 				readersettings.IgnoreWhitespace=true;
 				readersettings.IgnoreComments=true;
 				readersettings.CloseInput=true;
-				string filename=settings.location+"\\reports.xml";
+				string filename=settings.location+"\\Reports.xml";
 				// A missing folder returns with only the prompt item listed and nothing selected.
 				if (!System.IO.Directory.Exists(settings.location))
 				{

@@ -187,7 +187,7 @@ namespace MagicCells
                 // ReadWrite sharing lets this open succeed while another handle has the file open
                 // for reading or writing. reader.Close also closes this stream because CloseInput
                 // is set.
-                FileStream stream = File.Open(settings.location + @"\reports.xml", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                FileStream stream = File.Open(settings.location + @"\Reports.xml", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 XmlReader reader = XmlReader.Create(stream, readerSettings);
 
                 reader.ReadStartElement("content");
@@ -644,7 +644,7 @@ namespace MagicCells
             readerSettings.CloseInput = true;
             // Read-only sharing makes this open fail while another handle has the file open for
             // writing.
-            FileStream stream = File.Open(settings.location + @"\reports.xml", FileMode.Open, FileAccess.Read, FileShare.Read);
+            FileStream stream = File.Open(settings.location + @"\Reports.xml", FileMode.Open, FileAccess.Read, FileShare.Read);
             XmlReader reader = XmlReader.Create(stream, readerSettings);
 
             reader.ReadStartElement("content");
@@ -836,9 +836,9 @@ namespace MagicCells
                 // renaming "Sales" to "Sales 2" moves reports\Sales.xml to reports\Sales 2.xml.
                 RenameReport(mpp.category, mpp.report, tbRename.Text, mpp.custom);
                 if (mpp.custom)
-                    File.Move(settings.location + @"\reports\custom\" + mpp.report + ".xml", settings.location + @"\reports\custom\" + tbRename.Text + ".xml");
+                    File.Move(settings.location + @"\Reports\Custom\" + mpp.report + ".xml", settings.location + @"\Reports\Custom\" + tbRename.Text + ".xml");
                 else
-                    File.Move(settings.location + @"\reports\" + mpp.report + ".xml", settings.location + @"\reports\" + tbRename.Text + ".xml");
+                    File.Move(settings.location + @"\Reports\" + mpp.report + ".xml", settings.location + @"\Reports\" + tbRename.Text + ".xml");
 
                 mpp.linkLabel.Text = tbRename.Text;
                 mpp.report = tbRename.Text;
@@ -876,9 +876,9 @@ namespace MagicCells
                 String category = mpp.category;
                 DeleteReport(category, popup.SourceControl.Text, mpp.custom);
                 if (mpp.custom)
-                    File.Delete(settings.location + @"\reports\custom\" + popup.SourceControl.Text + ".xml");
+                    File.Delete(settings.location + @"\Reports\Custom\" + popup.SourceControl.Text + ".xml");
                 else
-                    File.Delete(settings.location + @"\reports\" + popup.SourceControl.Text + ".xml");
+                    File.Delete(settings.location + @"\Reports\" + popup.SourceControl.Text + ".xml");
                 // The link's parent is the category's item layout panel, so a count of 1 means
                 // this link is the last report in the category.
                 if (popup.SourceControl.Parent.Controls.Count == 1)

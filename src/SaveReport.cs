@@ -72,7 +72,7 @@ namespace MagicCells
 
               this.comboReport.Text = this.report;
               XmlDocument doc = new XmlDocument();
-              XmlReader reader = XmlReader.Create(settings.location + "\\reports.xml", ReadSettings);
+              XmlReader reader = XmlReader.Create(settings.location + "\\Reports.xml", ReadSettings);
               doc.Load(reader);
 
               System.Xml.XPath.XPathNavigator nav = doc.CreateNavigator();
@@ -175,7 +175,7 @@ namespace MagicCells
               ReadSettings.IgnoreComments = true;
               ReadSettings.CloseInput = true;
 
-              XmlReader reader = XmlReader.Create(settings.location + "\\reports.xml", ReadSettings);
+              XmlReader reader = XmlReader.Create(settings.location + "\\Reports.xml", ReadSettings);
 
               // Streams the file and expects each report to hold a name element followed directly
               // by a cube element. Only the first cluster with the typed name is read; with no
