@@ -206,7 +206,7 @@ namespace MagicCells {
             this.tbOutline.Size = new System.Drawing.Size(104, 42);
             this.tbOutline.TabIndex = 1;
             tbOutline.Minimum = 1;
-            tbOutline.Maximum = magicCells.magicRows.Count;
+            tbOutline.Maximum = Math.Max(1, magicCells.magicRows.Count);
             tbOutline.Value = 1;
             tbOutline.ValueChanged += new EventHandler(tbOutline_ValueChanged);
             this.filterTaskPane.Control.Controls.Add(this.tbOutline);

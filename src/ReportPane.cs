@@ -123,7 +123,7 @@ namespace MagicCells
             // name, "English (United States)".
             labelLang.Text = CultureInfo.GetCultureInfo(settings.language).NativeName;
             
-            if(labelLocation.Text.Length == 0)
+            if(labelLocation.Text.Length != 0)
             {
                  labelLocation.Text = settings.location;
                  if (!Directory.Exists(labelLocation.Text))
