@@ -468,7 +468,7 @@ namespace MagicCells
                                         // measurecol starts at -1 and is incremented first, so the
                                         // first measure sits at c + 1 + maxLevel.
                                         col1 = c + 1 + maxLevel + measurecol;
-                                        row2 = r + 1 + iTotals - 1;
+                                        row2 = r + 2 + iTotals - 1;
                                         col2 = col1;
                                         if (drillNode != null)
                                         {

@@ -46,7 +46,9 @@ namespace MagicCells
             if (m.Msg == 0x201 || m.Msg == 0x204 || m.Msg == 0xA1)
             {
                 Control target = Control.FromHandle(m.HWnd);
-                if (target == null || target.FindForm() != this)
+                // A click on a popup of no form (under Mono the combo's own list, still open) only
+                // closes that popup.
+                if (target == null || (target.FindForm() != this && target.FindForm() != null))
                 {
                     this.Hide();
                 }

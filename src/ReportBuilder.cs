@@ -824,7 +824,7 @@ namespace MagicCells
 			report2.SaveReport(this, category, report, custom);
             
 			//and also in worksheet
-			pane.WriteReport(((ComboItemCube)comboCubes.SelectedItem).cube.Name,category,report,pane.checkBoxLock.Checked);
+			pane.WriteReport(((ComboItemCube)comboCubes.SelectedItem).cube.Name,category,report,custom);
 			pane.ReReadSettings();
 		}
 

@@ -30,6 +30,8 @@ namespace MagicCells.Tests
             if (window != null) return;
             Folder = Path.Combine(Path.GetTempPath(), "magiccells-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
+            // Mono keeps user settings under XDG_DATA_HOME: each run gets its own.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
             ManualResetEvent ready = new ManualResetEvent(false);
             Exception failure = null;
             Thread ui = new Thread(delegate ()
@@ -109,7 +111,9 @@ namespace MagicCells.Tests
 
         static string Describe(Control control)
         {
-            string s = "";
+            // Mono's MessageBox draws its text itself and keeps it in a private field.
+            FieldInfo message = control.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+            string s = message != null ? message.GetValue(control) + "|" : "";
             foreach (Control child in control.Controls) s += child.Text + "|" + Describe(child);
             return s;
         }

@@ -1,0 +1,298 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Windows.Forms;
+using System.Xml;
+using Xunit;
+
+namespace MagicCells.Tests
+{
+    /// <summary>
+    /// Jobs 3 and 4: the Report Architect, opened from the task pane, designs a report from the
+    /// cube and saves it, and edits an existing one (link menu, template list, Open dialog).
+    /// </summary>
+    public class ArchitectTests
+    {
+        /// <summary>The task pane, created as the host's docking does (so its Load has run).</summary>
+        static ReportPane Pane
+        {
+            get
+            {
+                ReportPane pane = Host.Run(() => Host.Field<ReportPane>(Host.AddIn, "reportPane"));
+                Host.Run(delegate { if (!pane.Created) pane.CreateControl(); });
+                return pane;
+            }
+        }
+
+        static string Unique(string name) { return name + " " + Guid.NewGuid().ToString("N").Substring(0, 6); }
+
+        /// <summary>
+        /// Runs the step on the UI thread and answers, in turn, each new modal window it opens,
+        /// nested ones too (Host.RunAnswering takes the first modal form, which would be the
+        /// Architect itself). A timer per window: Mono's timer does not tick inside its own Tick.
+        /// Returns the windows' texts (a message box's message).
+        /// </summary>
+        static List<string> Answer(Action step, params Action<Form>[] answers)
+        {
+            List<string> texts = new List<string>();
+            List<Timer> timers = new List<Timer>();
+            ExceptionDispatchInfo failure = null;
+            Host.Run(delegate
+            {
+                List<Form> seen = System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList();
+                Action arm = null;
+                arm = delegate
+                {
+                    Timer timer = new Timer();
+                    timer.Interval = 50;
+                    timer.Tick += delegate
+                    {
+                        Form form = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && !seen.Contains(f));
+                        if (form == null) return;
+                        timer.Stop();
+                        seen.Add(form);
+                        texts.Add(form.GetType().Name == "MessageBoxForm" ? Host.Field<string>(form, "msgbox_text") : form.Text);
+                        Action<Form> answer = answers[texts.Count - 1];
+                        if (texts.Count < answers.Length) arm();
+                        try { answer(form); }
+                        catch (Exception e) { if (failure == null) failure = ExceptionDispatchInfo.Capture(e); }
+                        if (!form.IsDisposed && form.Visible) form.Close();
+                    };
+                    timers.Add(timer);
+                    timer.Start();
+                };
+                arm();
+                try { step(); }
+                finally { foreach (Timer t in timers) t.Dispose(); }
+            });
+            if (failure != null) failure.Throw();
+            Assert.Equal(answers.Length, texts.Count);
+            return texts;
+        }
+
+        static T Get<T>(object owner, string name) { return Host.Field<T>(owner, name); }
+
+        /// <summary>Drags the node onto the builder's tree as the UI does: DragEnter, then DragDrop if accepted.</summary>
+        static void Drop(ReportBuilder b, string tree, TreeNode node)
+        {
+            DragEventArgs e = new DragEventArgs(new DataObject(node), 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+            Host.Call(b, tree + "_DragEnter", Get<TreeView>(b, tree), e);
+            Assert.NotEqual(DragDropEffects.None, e.Effect);
+            Host.Call(b, tree + "_DragDrop", Get<TreeView>(b, tree), e);
+        }
+
+        static TreeNode CubeNode(ReportBuilder b, params string[] path)
+        {
+            TreeNodeCollection nodes = Get<TreeView>(b, "treeCube").Nodes;
+            TreeNode node = null;
+            foreach (string text in path)
+            {
+                node = nodes.Cast<TreeNode>().Single(n => n.Text == text);
+                nodes = node.Nodes;
+            }
+            return node;
+        }
+
+        /// <summary>Answers the Save dialog: types category and name, presses Save.</summary>
+        static Action<Form> SaveAs(string category, string name)
+        {
+            return delegate (Form f)
+            {
+                Get<ComboBox>(f, "comboCategory").Text = category;
+                Get<ComboBox>(f, "comboReport").Text = name;
+                Get<Button>(f, "buttonSave").PerformClick();
+            };
+        }
+
+        static void Press(Form f, DialogResult result) { f.DialogResult = result; }
+
+        /// <summary>
+        /// The Architect from the pane's button: rows Date/Calendar down to Quarter (set in the
+        /// row properties), measure Sales Amount, filter Customer/Geography made mandatory; saved.
+        /// </summary>
+        static void Design(string category, string name)
+        {
+            Answer(delegate { Host.Call(Pane, "buttonReportBuilder_Click", null, EventArgs.Empty); },
+                delegate (Form f)
+                {
+                    ReportBuilder b = (ReportBuilder)f;
+                    Assert.Equal("Sales", ((ComboItemCube)b.comboCubes.SelectedItem).cube.Name);
+                    Drop(b, "treeRows", CubeNode(b, "Date", "Calendar", "Quarter"));
+                    b.treeRows.SelectedNode = b.treeRows.Nodes[0].FirstNode;
+                    b.comboRowDrilldown.SelectedItem = "Quarter";
+                    Drop(b, "treeMeasures", CubeNode(b, "Sales Amount"));
+                    Drop(b, "treeFilters", CubeNode(b, "Customer"));
+                    b.treeFilters.SelectedNode = b.treeFilters.Nodes[0];
+                    Get<ComboBox>(b, "comboFilterMustFill").SelectedIndex = 1;
+                    Get<Button>(b, "buttonSaveAs").PerformClick();
+                    Get<Button>(b, "buttonClose").PerformClick();
+                },
+                SaveAs(category, name));
+        }
+
+        static XmlDocument Load(params string[] path)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(new[] { Host.Folder }.Concat(path).ToArray()));
+            return doc;
+        }
+
+        static string Value(XmlNode node, string xpath)
+        {
+            XmlNode n = node.SelectSingleNode(xpath);
+            return n == null ? null : n.InnerText;
+        }
+
+        /// <summary>The report links the pane shows under a category.</summary>
+        static LinkLabel[] Links(string category)
+        {
+            return Host.Run(() => Get<Control>(Pane, "xpPanelGroup").Controls.OfType<UIComponents.XPPanel>().Where(p => p.Caption == category)
+                    .SelectMany(p => p.Controls[0].Controls.OfType<LinkLabel>()).ToArray());
+        }
+
+        /// <summary>The cube fields of a report file's section (page, row, data, column).</summary>
+        static string[] Fields(XmlDocument report, string section)
+        {
+            return report.SelectNodes("report/" + section + "/field/cubefield").Cast<XmlNode>().Select(n => n.InnerText).ToArray();
+        }
+
+        [Fact]
+        public void Job3_DesignFromCubeAndSave()
+        {
+            string name = Unique("Omzet per kwartaal"), category = Unique("Verkoop");
+            Design(category, name);
+
+            XmlDocument report = Load("Reports", name + ".xml");
+            Assert.Equal(name, Value(report, "report/@naam"));
+            Assert.Equal("Sales", Value(report, "report/cube"));
+            Assert.Equal("[Date].[Calendar]", Value(report, "report/row/field/cubefield"));
+            Assert.Equal("Quarter", Value(report, "report/row/field/drilldown/level"));
+            Assert.Equal("[Measures].[Sales Amount]", Value(report, "report/data/field/cubefield"));
+            Assert.Equal("[Customer].[Geography]", Value(report, "report/page/field/cubefield"));
+            Assert.NotNull(report.SelectSingleNode("report/page/field/mustfill"));
+
+            XmlNode entry = Load("Reports.xml").SelectSingleNode("content/reportcluster[@name='" + category + "']/report[name='" + name + "']");
+            Assert.Equal("Sales", Value(entry, "cube"));
+            Assert.Null(entry.SelectSingleNode("custom"));
+            Assert.Equal(new[] { name }, Links(category).Select(l => l.Text));
+        }
+
+        [Fact]
+        public void Job4_ArchitectOnExistingReport()
+        {
+            string category = Unique("Verkoop"), name = Unique("Kwartaal"), copy = Unique("Kopie"), own = Unique("Eigen");
+            string ownCategory = ThisAddIn.str("Eigen Rapporten");
+            Design(category, name);
+            Design(ownCategory, own);
+
+            // The link's menu "Rapport Architect" (a right-click: WM_CONTEXTMENU, which gives Mono's
+            // menu its SourceControl) reads the report into the Architect; the rows' drilldown
+            // level is changed, a filter added, and it is saved over (the dialog proposes it).
+            LinkLabel link = Links(category).Single();
+            ContextMenuStrip popup = Get<ContextMenuStrip>(Pane, "popup");
+            List<string> texts = Answer(delegate
+                {
+                    Host.Call(link, "WndProc", Message.Create(link.Handle, 0x7B, link.Handle, new IntPtr(-1)));
+                    popup.Items.Cast<ToolStripItem>().First(i => i.Text == "Rapport Architect").PerformClick();
+                    popup.Close();
+                },
+                delegate (Form f)
+                {
+                    ReportBuilder b = (ReportBuilder)f;
+                    Assert.Equal(new[] { "Customer" }, b.treeFilters.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    b.treeRows.SelectedNode = b.treeRows.Nodes[0].FirstNode;
+                    Assert.Equal("Quarter", b.comboRowDrilldown.SelectedItem);
+                    b.comboRowDrilldown.SelectedItem = "Month";
+                    Drop(b, "treeFilters", CubeNode(b, "Product", "Categories"));
+                    Get<Button>(b, "buttonSaveAs").PerformClick();
+                    Get<Button>(b, "buttonClose").PerformClick();
+                },
+                delegate (Form f)
+                {
+                    Assert.Equal(category, Get<ComboBox>(f, "comboCategory").Text);
+                    Assert.Equal(name, Get<ComboBox>(f, "comboReport").Text);
+                    Get<Button>(f, "buttonSave").PerformClick();
+                },
+                f => Press(f, DialogResult.Yes));
+            Assert.Equal("'" + name + "' bestaat reeds !  Overschrijven ?", texts[2]);
+            XmlDocument changed = Load("Reports", name + ".xml");
+            Assert.Equal("Month", Value(changed, "report/row/field/drilldown/level"));
+            Assert.Equal(new[] { "[Customer].[Geography]", "[Product].[Categories]" }, Fields(changed, "page"));
+            Assert.NotNull(changed.SelectSingleNode("report/page/field[cubefield='[Customer].[Geography]']/mustfill"));
+            Assert.Equal(new[] { "[Measures].[Sales Amount]" }, Fields(changed, "data"));
+
+            // The template list (non-custom reports only) gives a new report that design; Open
+            // lists the custom reports only and reads one, which gets a measure and is saved over.
+            List<string> listed = null;
+            Answer(delegate { Host.Call(Pane, "buttonReportBuilder_Click", null, EventArgs.Empty); },
+                delegate (Form f)
+                {
+                    ReportBuilder b = (ReportBuilder)f;
+                    ComboBox templates = Get<ComboBox>(b, "comboTemplate");
+                    Assert.DoesNotContain(own, templates.Items.Cast<string>());
+                    templates.SelectedItem = name;
+                    Get<Button>(b, "buttonSaveAs").PerformClick();
+                    Get<Button>(b, "buttonOpen").PerformClick();
+                    Assert.Equal(new[] { "Customer" }, b.treeFilters.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    Drop(b, "treeMeasures", CubeNode(b, "Quantity"));
+                    Get<Button>(b, "buttonSaveAs").PerformClick();
+                    Get<Button>(b, "buttonClose").PerformClick();
+                },
+                SaveAs(category, copy),
+                delegate (Form f)
+                {
+                    ListBox list = Get<ListBox>(f, "listReports");
+                    listed = list.Items.Cast<string>().ToList();
+                    list.SelectedItem = own;
+                    Get<Button>(f, "buttonOpen").PerformClick();
+                },
+                SaveAs(ownCategory, own),
+                f => Press(f, DialogResult.Yes));
+            Assert.Contains(own, listed);
+            Assert.DoesNotContain(name, listed);
+            XmlDocument copied = Load("Reports", copy + ".xml");
+            Assert.Equal("Month", Value(copied, "report/row/field/drilldown/level"));
+            Assert.Equal(new[] { "[Customer].[Geography]", "[Product].[Categories]" }, Fields(copied, "page"));
+            Assert.Contains(copy, Links(category).Select(l => l.Text));
+            XmlDocument custom = Load("Reports", "Custom", own + ".xml");
+            Assert.Equal(new[] { "[Measures].[Sales Amount]", "[Measures].[Quantity]" }, Fields(custom, "data"));
+            Assert.NotNull(Load("Reports.xml").SelectSingleNode("content/reportcluster/report[name='" + own + "']/custom"));
+        }
+
+        /// <summary>Save as without a measure, then without a report name: the messages, the dialog stays, nothing is written.</summary>
+        [Fact]
+        public void Save_NeedsAMeasureAndAReportName()
+        {
+            string category = Unique("Verkoop");
+            string before = Host.Run(() => File.ReadAllText(Path.Combine(Host.Folder, "Reports.xml")));
+            string[] files = Directory.GetFiles(Host.Folder, "*", SearchOption.AllDirectories);
+            bool stayedOpen = false;
+            List<string> texts = Answer(delegate { Host.Call(Pane, "buttonReportBuilder_Click", null, EventArgs.Empty); },
+                delegate (Form f)
+                {
+                    ReportBuilder b = (ReportBuilder)f;
+                    Drop(b, "treeRows", CubeNode(b, "Product"));
+                    Get<Button>(b, "buttonSaveAs").PerformClick();
+                    Drop(b, "treeMeasures", CubeNode(b, "Quantity"));
+                    Get<Button>(b, "buttonSaveAs").PerformClick();
+                    Get<Button>(b, "buttonClose").PerformClick();
+                },
+                f => { },
+                delegate (Form f)
+                {
+                    Get<ComboBox>(f, "comboCategory").Text = category;
+                    Get<Button>(f, "buttonSave").PerformClick();
+                    stayedOpen = f.Visible;
+                    Get<Button>(f, "buttonClose").PerformClick();
+                },
+                f => { });
+            Assert.Equal(new[] { "Rapport Architect", "Geen kengetallen aanwezig.  Selecteer minstens 1 kengetal", "Rapport opslaan als", "Rapportnaam ontbreekt !" }, texts);
+            Assert.True(stayedOpen);
+            Assert.Equal(before, File.ReadAllText(Path.Combine(Host.Folder, "Reports.xml")));
+            Assert.Equal(files, Directory.GetFiles(Host.Folder, "*", SearchOption.AllDirectories));
+            Assert.Empty(Links(category));
+        }
+    }
+}
