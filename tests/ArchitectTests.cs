@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using System.Xml;
 using Xunit;
@@ -15,62 +14,7 @@ namespace MagicCells.Tests
     /// </summary>
     public class ArchitectTests
     {
-        /// <summary>The task pane, created as the host's docking does (so its Load has run).</summary>
-        static ReportPane Pane
-        {
-            get
-            {
-                ReportPane pane = Host.Run(() => Host.Field<ReportPane>(Host.AddIn, "reportPane"));
-                Host.Run(delegate { if (!pane.Created) pane.CreateControl(); });
-                return pane;
-            }
-        }
-
         static string Unique(string name) { return name + " " + Guid.NewGuid().ToString("N").Substring(0, 6); }
-
-        /// <summary>
-        /// Runs the step on the UI thread and answers, in turn, each new modal window it opens,
-        /// nested ones too (Host.RunAnswering takes the first modal form, which would be the
-        /// Architect itself). A timer per window: Mono's timer does not tick inside its own Tick.
-        /// Returns the windows' texts (a message box's message).
-        /// </summary>
-        static List<string> Answer(Action step, params Action<Form>[] answers)
-        {
-            List<string> texts = new List<string>();
-            List<Timer> timers = new List<Timer>();
-            ExceptionDispatchInfo failure = null;
-            Host.Run(delegate
-            {
-                List<Form> seen = System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList();
-                Action arm = null;
-                arm = delegate
-                {
-                    Timer timer = new Timer();
-                    timer.Interval = 50;
-                    timer.Tick += delegate
-                    {
-                        Form form = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && !seen.Contains(f));
-                        if (form == null) return;
-                        timer.Stop();
-                        seen.Add(form);
-                        texts.Add(form.GetType().Name == "MessageBoxForm" ? Host.Field<string>(form, "msgbox_text") : form.Text);
-                        Action<Form> answer = answers[texts.Count - 1];
-                        if (texts.Count < answers.Length) arm();
-                        try { answer(form); }
-                        catch (Exception e) { if (failure == null) failure = ExceptionDispatchInfo.Capture(e); }
-                        if (!form.IsDisposed && form.Visible) form.Close();
-                    };
-                    timers.Add(timer);
-                    timer.Start();
-                };
-                arm();
-                try { step(); }
-                finally { foreach (Timer t in timers) t.Dispose(); }
-            });
-            if (failure != null) failure.Throw();
-            Assert.Equal(answers.Length, texts.Count);
-            return texts;
-        }
 
         static T Get<T>(object owner, string name) { return Host.Field<T>(owner, name); }
 
@@ -106,15 +50,13 @@ namespace MagicCells.Tests
             };
         }
 
-        static void Press(Form f, DialogResult result) { f.DialogResult = result; }
-
         /// <summary>
         /// The Architect from the pane's button: rows Date/Calendar down to Quarter (set in the
         /// row properties), measure Sales Amount, filter Customer/Geography made mandatory; saved.
         /// </summary>
         static void Design(string category, string name)
         {
-            Answer(delegate { Host.Call(Pane, "buttonReportBuilder_Click", null, EventArgs.Empty); },
+            Assert.Equal(2, Host.Answer(delegate { Host.Call(Host.Pane, "buttonReportBuilder_Click", null, EventArgs.Empty); },
                 delegate (Form f)
                 {
                     ReportBuilder b = (ReportBuilder)f;
@@ -129,7 +71,7 @@ namespace MagicCells.Tests
                     Get<Button>(b, "buttonSaveAs").PerformClick();
                     Get<Button>(b, "buttonClose").PerformClick();
                 },
-                SaveAs(category, name));
+                SaveAs(category, name)).Count);
         }
 
         static XmlDocument Load(params string[] path)
@@ -143,13 +85,6 @@ namespace MagicCells.Tests
         {
             XmlNode n = node.SelectSingleNode(xpath);
             return n == null ? null : n.InnerText;
-        }
-
-        /// <summary>The report links the pane shows under a category.</summary>
-        static LinkLabel[] Links(string category)
-        {
-            return Host.Run(() => Get<Control>(Pane, "xpPanelGroup").Controls.OfType<UIComponents.XPPanel>().Where(p => p.Caption == category)
-                    .SelectMany(p => p.Controls[0].Controls.OfType<LinkLabel>()).ToArray());
         }
 
         /// <summary>The cube fields of a report file's section (page, row, data, column).</summary>
@@ -176,7 +111,7 @@ namespace MagicCells.Tests
             XmlNode entry = Load("Reports.xml").SelectSingleNode("content/reportcluster[@name='" + category + "']/report[name='" + name + "']");
             Assert.Equal("Sales", Value(entry, "cube"));
             Assert.Null(entry.SelectSingleNode("custom"));
-            Assert.Equal(new[] { name }, Links(category).Select(l => l.Text));
+            Assert.Equal(new[] { name }, Host.Links(category).Select(l => l.Text));
         }
 
         [Fact]
@@ -187,17 +122,9 @@ namespace MagicCells.Tests
             Design(category, name);
             Design(ownCategory, own);
 
-            // The link's menu "Rapport Architect" (a right-click: WM_CONTEXTMENU, which gives Mono's
-            // menu its SourceControl) reads the report into the Architect; the rows' drilldown
-            // level is changed, a filter added, and it is saved over (the dialog proposes it).
-            LinkLabel link = Links(category).Single();
-            ContextMenuStrip popup = Get<ContextMenuStrip>(Pane, "popup");
-            List<string> texts = Answer(delegate
-                {
-                    Host.Call(link, "WndProc", Message.Create(link.Handle, 0x7B, link.Handle, new IntPtr(-1)));
-                    popup.Items.Cast<ToolStripItem>().First(i => i.Text == "Rapport Architect").PerformClick();
-                    popup.Close();
-                },
+            // The link's menu "Rapport Architect" reads the report into the Architect; the rows'
+            // drilldown level is changed, a filter added, and it is saved over (the dialog proposes it).
+            List<string> texts = Host.Answer(() => Host.Menu(name, "Rapport Architect"),
                 delegate (Form f)
                 {
                     ReportBuilder b = (ReportBuilder)f;
@@ -215,8 +142,8 @@ namespace MagicCells.Tests
                     Assert.Equal(name, Get<ComboBox>(f, "comboReport").Text);
                     Get<Button>(f, "buttonSave").PerformClick();
                 },
-                f => Press(f, DialogResult.Yes));
-            Assert.Equal("'" + name + "' bestaat reeds !  Overschrijven ?", texts[2]);
+                f => Host.Press(f, "Yes"));
+            Assert.Equal("Melding|'" + name + "' bestaat reeds !  Overschrijven ?", texts[2]);
             XmlDocument changed = Load("Reports", name + ".xml");
             Assert.Equal("Month", Value(changed, "report/row/field/drilldown/level"));
             Assert.Equal(new[] { "[Customer].[Geography]", "[Product].[Categories]" }, Fields(changed, "page"));
@@ -226,7 +153,7 @@ namespace MagicCells.Tests
             // The template list (non-custom reports only) gives a new report that design; Open
             // lists the custom reports only and reads one, which gets a measure and is saved over.
             List<string> listed = null;
-            Answer(delegate { Host.Call(Pane, "buttonReportBuilder_Click", null, EventArgs.Empty); },
+            texts = Host.Answer(delegate { Host.Call(Host.Pane, "buttonReportBuilder_Click", null, EventArgs.Empty); },
                 delegate (Form f)
                 {
                     ReportBuilder b = (ReportBuilder)f;
@@ -249,13 +176,14 @@ namespace MagicCells.Tests
                     Get<Button>(f, "buttonOpen").PerformClick();
                 },
                 SaveAs(ownCategory, own),
-                f => Press(f, DialogResult.Yes));
+                f => Host.Press(f, "Yes"));
+            Assert.Equal(5, texts.Count);
             Assert.Contains(own, listed);
             Assert.DoesNotContain(name, listed);
             XmlDocument copied = Load("Reports", copy + ".xml");
             Assert.Equal("Month", Value(copied, "report/row/field/drilldown/level"));
             Assert.Equal(new[] { "[Customer].[Geography]", "[Product].[Categories]" }, Fields(copied, "page"));
-            Assert.Contains(copy, Links(category).Select(l => l.Text));
+            Assert.Contains(copy, Host.Links(category).Select(l => l.Text));
             XmlDocument custom = Load("Reports", "Custom", own + ".xml");
             Assert.Equal(new[] { "[Measures].[Sales Amount]", "[Measures].[Quantity]" }, Fields(custom, "data"));
             Assert.NotNull(Load("Reports.xml").SelectSingleNode("content/reportcluster/report[name='" + own + "']/custom"));
@@ -269,7 +197,7 @@ namespace MagicCells.Tests
             string before = Host.Run(() => File.ReadAllText(Path.Combine(Host.Folder, "Reports.xml")));
             string[] files = Directory.GetFiles(Host.Folder, "*", SearchOption.AllDirectories);
             bool stayedOpen = false;
-            List<string> texts = Answer(delegate { Host.Call(Pane, "buttonReportBuilder_Click", null, EventArgs.Empty); },
+            List<string> texts = Host.Answer(delegate { Host.Call(Host.Pane, "buttonReportBuilder_Click", null, EventArgs.Empty); },
                 delegate (Form f)
                 {
                     ReportBuilder b = (ReportBuilder)f;
@@ -288,11 +216,11 @@ namespace MagicCells.Tests
                     Get<Button>(f, "buttonClose").PerformClick();
                 },
                 f => { });
-            Assert.Equal(new[] { "Rapport Architect", "Geen kengetallen aanwezig.  Selecteer minstens 1 kengetal", "Rapport opslaan als", "Rapportnaam ontbreekt !" }, texts);
+            Assert.Equal(new[] { "Rapport Architect|", "Opslaan als melding|Geen kengetallen aanwezig.  Selecteer minstens 1 kengetal", "Rapport opslaan als|", "|Rapportnaam ontbreekt !" }, texts);
             Assert.True(stayedOpen);
             Assert.Equal(before, File.ReadAllText(Path.Combine(Host.Folder, "Reports.xml")));
             Assert.Equal(files, Directory.GetFiles(Host.Folder, "*", SearchOption.AllDirectories));
-            Assert.Empty(Links(category));
+            Assert.Empty(Host.Links(category));
         }
     }
 }

@@ -29,11 +29,6 @@ namespace MagicCells.Tests
             return string.Join("\n", Reports.Cells(rows, columns));
         }
 
-        static Excel.Range Cell(string address)
-        {
-            return Host.Run(() => ((Excel.Worksheet)Host.App.ActiveSheet).get_Range(address, Type.Missing));
-        }
-
         /// <summary>Right-clicks the cell and clicks the cell menu's item with that caption.</summary>
         static void Menu(Excel.Range cell, string caption)
         {
@@ -50,11 +45,11 @@ namespace MagicCells.Tests
         static string Standard(Excel.Range cell, string value)
         {
             Host.Run(() => Host.App.RightClick(cell));
-            return Host.RunAnswering(() => ((CommandBarButton)Host.App.CommandBars["Cell"].Controls["Conditioneel formatteren..."]).Execute(), form =>
+            return Host.Answer(() => ((CommandBarButton)Host.App.CommandBars["Cell"].Controls["Conditioneel formatteren..."]).Execute(), form =>
             {
                 Host.Field<TextBox>(form, "textBoxValue").Text = value;
                 Host.Field<Button>(form, "buttonOK").PerformClick();
-            });
+            })[0];
         }
 
         /// <summary>Report on Product with Category as its last level, Quantity, generated at A1 of a new sheet.</summary>
@@ -69,12 +64,12 @@ namespace MagicCells.Tests
         public void DrillDown_ByDoubleClickAndByTheMenusLevels()
         {
             ProductArea("Area Drill");
-            Assert.True(Host.Run(() => Host.App.DoubleClick(Cell("B3"))));
+            Assert.True(Host.Run(() => Host.App.DoubleClick(Host.Cell("B3"))));
             Assert.Equal(Drilled, Rows(8, 4));
 
-            Host.Run(() => Host.App.RightClick(Cell("B7")));
+            Host.Run(() => Host.App.RightClick(Host.Cell("B7")));
             Assert.StartsWith("Subcategory,Product,", MenuCaptions());
-            Menu(Cell("B7"), "Product");
+            Menu(Host.Cell("B7"), "Product");
             Assert.Equal("(All)|Category|Subcategory|Product|Quantity\nAll||||1920\n|Bikes|||353\n||Mountain Bikes||173\n"
                 + "||Road Bikes||133\n||Touring Bikes||47\n|Accessories|||817\n||Helmets||354\n|||Sport Helmet|162\n|||Pro Helmet|192\n"
                 + "||Bottles and Cages||287\n|||Water Bottle|186\n|||Bottle Cage|101\n||Lights||176\n|||Headlight|96\n|||Taillight|80\n"
@@ -85,18 +80,18 @@ namespace MagicCells.Tests
         public void ConditionalFormat_FromTheCellMenu_SetsIconSetsOnTheLevel()
         {
             ProductArea("Area Format");
-            string dialog = Standard(Cell("C3"), "400");
+            string dialog = Standard(Host.Cell("C3"), "400");
             Assert.StartsWith("Conditioneel formatteren", dialog);
             Host.Run(() =>
             {
-                Excel.FormatConditions conditions = Cell("C3:C5").FormatConditions;
+                Excel.FormatConditions conditions = Host.Cell("C3:C5").FormatConditions;
                 Assert.Equal(1, conditions.Count);
                 Excel.IconSetCondition icons = (Excel.IconSetCondition)conditions[1];
                 Assert.Equal("C3:C5", icons.AppliesTo.get_Address(false, false, Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing));
                 Assert.Equal(Excel.XlIconSet.xl3Arrows, icons.IconSet.ID);
                 Assert.Equal("400,400", icons.IconCriteria[2].Value + "," + icons.IconCriteria[3].Value);
                 Assert.Equal(Excel.XlConditionValueTypes.xlConditionValueNumber, icons.IconCriteria[2].Type);
-                Assert.Equal(0, Cell("C2").FormatConditions.Count);
+                Assert.Equal(0, Host.Cell("C2").FormatConditions.Count);
             });
         }
 
@@ -105,24 +100,24 @@ namespace MagicCells.Tests
         {
             Reports.Generate(Reports.Open("Area Menu", Reports.Xml(Reports.Customer, "Country", Reports.Quantity)));
             Excel.Worksheet sheet = Host.Run(() => (Excel.Worksheet)Host.App.ActiveSheet);
-            Host.Run(() => Host.App.DoubleClick(Cell("B3")));
+            Host.Run(() => Host.App.DoubleClick(Host.Cell("B3")));
             const string shown = "(All)|Country|City|Quantity\nAll|||1920\n|Netherlands||721\n||Amsterdam|260\n||Rotterdam|236\n"
                 + "||Utrecht|225\n|Belgium||365\n|Germany||768\n|France||66\n|||";
             Assert.Equal(shown, Rows(10, 4));
 
             // Refresh queries again and replays the drill over what the user typed.
-            Host.Run(() => { Cell("D4").Value2 = "typed"; Cell("C5").Value2 = null; });
-            Menu(Cell("B3"), "Rapport verversen");
+            Host.Run(() => { Host.Cell("D4").Value2 = "typed"; Host.Cell("C5").Value2 = null; });
+            Menu(Host.Cell("B3"), "Rapport verversen");
             Assert.Equal(shown, Rows(10, 4));
 
-            Menu(Cell("B3"), "Kopiëren naar nieuw werkblad");
+            Menu(Host.Cell("B3"), "Kopiëren naar nieuw werkblad");
             Assert.NotSame(sheet, Host.Run(() => Host.App.ActiveSheet));
             Assert.Equal(shown, Rows(10, 4));
 
             Host.Run(() => Host.App.ActivateSheet(sheet));
-            Menu(Cell("B3"), "Rapport verwijderen");
+            Menu(Host.Cell("B3"), "Rapport verwijderen");
             Assert.Equal("|||\n|||", Rows(2, 4));
-            Host.Run(() => Host.App.RightClick(Cell("B3")));
+            Host.Run(() => Host.App.RightClick(Host.Cell("B3")));
             Assert.DoesNotContain("Rapport verversen", MenuCaptions());
         }
 
@@ -157,12 +152,12 @@ namespace MagicCells.Tests
             try
             {
                 ProductArea("Area Saved");
-                Host.Run(() => Host.App.DoubleClick(Cell("B3")));
+                Host.Run(() => Host.App.DoubleClick(Host.Cell("B3")));
                 Host.Run(() => book.SaveAs(path));
                 Host.Run(() => Host.App.Workbooks.Open(path));
                 Assert.Equal("Area Saved", Host.Run(() => ((Excel.Worksheet)Host.App.ActiveSheet).Name));
                 Assert.Equal(Drilled, Rows(8, 4));
-                Assert.True(Host.Run(() => Host.App.DoubleClick(Cell("B8"))));
+                Assert.True(Host.Run(() => Host.App.DoubleClick(Host.Cell("B8"))));
                 Assert.Equal(Drilled + "\n||Jerseys|320\n||Caps|166\n||Gloves|264\n|||", Rows(12, 4));
             }
             finally
@@ -187,13 +182,13 @@ namespace MagicCells.Tests
             });
             Reports.Generate(area);
             Assert.Equal("(All)|Category|Quantity\nAll||1567\n|Accessories|817\n|Clothing|750", Rows(4, 3));
-            Standard(Cell("C3"), "800");
+            Standard(Host.Cell("C3"), "800");
 
             MagicSheetArea copy = Host.Run(() =>
             {
                 StringBuilder xml = new StringBuilder();
                 using (XmlWriter writer = XmlWriter.Create(xml)) area.WriteXml(writer);
-                MagicSheetArea read = new MagicSheetArea(Reports.Pane);
+                MagicSheetArea read = new MagicSheetArea(Host.Pane);
                 read.ReadXml(new XPathDocument(new StringReader(xml.ToString())).CreateNavigator().SelectSingleNode("MagicArea"));
                 Host.AddIn.CustomTaskPanes.Remove(read.filterTaskPane);
                 return read;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -16,27 +15,11 @@ namespace MagicCells.Tests
     /// </summary>
     public class PaneTests
     {
-        /// <summary>The pane with its control created, as when the host shows it: its Load wires the links' menu.</summary>
-        static ReportPane Pane()
-        {
-            ReportPane pane = (ReportPane)Host.AddIn.CustomTaskPanes[0].Control;
-            if (!pane.Created) pane.CreateControl();
-            return pane;
-        }
-
-        static T F<T>(string name) { return Host.Field<T>(Pane(), name); }
+        static T F<T>(string name) { return Host.Field<T>(Host.Pane, name); }
 
         static LinkLabelLinkClickedEventArgs Link(string name)
         {
             return new LinkLabelLinkClickedEventArgs(F<LinkLabel>(name).Links[0]);
-        }
-
-        /// <summary>Types text into the in-place editor the pane opened (field box) and presses key.</summary>
-        static void Type(string box, string handler, string text, Keys key)
-        {
-            TextBox tb = F<TextBox>(box);
-            tb.Text = text;
-            Host.Call(Pane(), handler, tb, new KeyEventArgs(key));
         }
 
         /// <summary>The categories and report links the pane shows: "Cat: a, b | Cat2: c".</summary>
@@ -91,45 +74,12 @@ namespace MagicCells.Tests
         /// <summary>Picks dir in the folder dialog the pane's "Report folder" link opens.</summary>
         static void ChooseFolder(string dir)
         {
-            Host.RunAnswering(() => Host.Call(Pane(), "labelLocation_LinkClicked", F<LinkLabel>("linkLabelLocation"), Link("linkLabelLocation")),
+            Host.Answer(() => Host.Call(Host.Pane, "labelLocation_LinkClicked", F<LinkLabel>("linkLabelLocation"), Link("linkLabelLocation")),
                 form =>
                 {
                     ((FolderBrowserDialog)Host.Field<CommonDialog>(form, "owner")).SelectedPath = dir;
                     form.DialogResult = DialogResult.OK;
                 });
-        }
-
-        /// <summary>Answers the modal windows opened during step in turn; returns their titles and messages.</summary>
-        static List<string> Answering(Action step, params Action<Form>[] answers)
-        {
-            List<string> texts = new List<string>();
-            HashSet<Form> done = new HashSet<Form>();
-            Timer timer = null;
-            Host.Run(() =>
-            {
-                timer = new Timer { Interval = 50 };
-                timer.Tick += delegate
-                {
-                    foreach (Form form in Application.OpenForms)
-                        if (form.Modal && !done.Contains(form) && texts.Count < answers.Length)
-                        {
-                            done.Add(form);
-                            texts.Add(form.Text + "|" + (form is PasswordDlg ? "" : Host.Field<string>(form, "msgbox_text")));
-                            answers[texts.Count - 1](form);
-                            return;
-                        }
-                };
-                timer.Start();
-            });
-            try { Host.Run(step); }
-            finally { Host.Run(() => { timer.Stop(); timer.Dispose(); }); }
-            return texts;
-        }
-
-        /// <summary>Clicks the window's button with this text (MessageBox buttons are "&amp;Yes" etc.).</summary>
-        static void Press(Form form, string text)
-        {
-            form.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
         }
 
         /// <summary>Puts the settings the fixture started with back, as the pane keeps and shows them.</summary>
@@ -138,17 +88,12 @@ namespace MagicCells.Tests
             Host.Run(() =>
             {
                 Settings s = F<Settings>("settings");
-                s.server = "localhost";
-                s.olapdb = "Sales";
-                s.location = Host.Folder;
-                s.password = "";
-                s.language = "nl-NL";
                 if (format != null) F<Label>("labelFormat").Text = s.format = format;
-                s.Save();
+                Host.Save(s);
                 F<Label>("labelServer").Text = s.server;
                 F<Label>("labelOlap").Text = s.olapdb;
                 F<Label>("labelLocation").Text = s.location;
-                Pane().ReReadSettings();
+                Host.Pane.ReReadSettings();
                 if (F<CheckBox>("checkBoxLock").Checked) Unlock("");
             });
         }
@@ -156,8 +101,8 @@ namespace MagicCells.Tests
         /// <summary>Clicks the checked lock box and enters the password.</summary>
         static void Unlock(string password)
         {
-            Host.Call(Pane(), "checkBoxLock_Click", F<CheckBox>("checkBoxLock"), EventArgs.Empty);
-            Type("tbPw", "tbPw_KeyDown", password, Keys.Return);
+            Host.Call(Host.Pane, "checkBoxLock_Click", F<CheckBox>("checkBoxLock"), EventArgs.Empty);
+            Host.Type("tbPw", "tbPw_KeyDown", password, Keys.Return);
         }
 
         /// <summary>The setting as the rest of the add-in (MagicReport, SaveReport, the next start) reads it.</summary>
@@ -179,8 +124,7 @@ namespace MagicCells.Tests
                 Assert.Equal(dir, Host.Run(() => F<Label>("labelLocation").Text));
                 Assert.Equal(dir, Saved(s => s.location));
                 Assert.Equal("Verkoop: Omzet, Aantallen | Eigen Rapporten: Mijn", Host.Run(() => Shown()));
-                Assert.Equal(@"custom\Mijn", Host.Run(() => F<UIComponents.XPPanelGroup>("xpPanelGroup").Controls.OfType<UIComponents.XPPanel>()
-                    .Single(p => p.Caption == "Eigen Rapporten").Controls[0].Controls.OfType<LinkLabel>().Single().Links[0].Name));
+                Assert.Equal(@"custom\Mijn", Host.Run(() => Host.Links("Eigen Rapporten").Single().Links[0].Name));
 
                 // A folder without Reports.xml shows no categories and gets an empty one with the report folders.
                 string empty = Path.Combine(dir, "Nieuw");
@@ -200,16 +144,16 @@ namespace MagicCells.Tests
             {
                 Host.Run(() =>
                 {
-                    ReportPane pane = Pane();
+                    ReportPane pane = Host.Pane;
                     Host.Call(pane, "labelServer_LinkClicked", F<LinkLabel>("linkLabelServer"), Link("linkLabelServer"));
                     Assert.Equal("localhost", F<TextBox>("tbServer").Text);
                     Assert.False(F<LinkLabel>("linkLabelServer").Enabled);
-                    Type("tbServer", "tbServer_KeyDown", ".", Keys.Return);
+                    Host.Type("tbServer", "tbServer_KeyDown", ".", Keys.Return);
                     Host.Call(pane, "labelOlap_LinkClicked", F<LinkLabel>("linkLabelOlap"), Link("linkLabelOlap"));
-                    Type("tbOlap", "tbOlap_KeyDown", "Sales2", Keys.Return);
+                    Host.Type("tbOlap", "tbOlap_KeyDown", "Sales2", Keys.Return);
                     // Escape leaves the setting as it was.
                     Host.Call(pane, "labelOlap_LinkClicked", F<LinkLabel>("linkLabelOlap"), Link("linkLabelOlap"));
-                    Type("tbOlap", "tbOlap_KeyDown", "Other", Keys.Escape);
+                    Host.Type("tbOlap", "tbOlap_KeyDown", "Other", Keys.Escape);
                     Assert.Equal(".|Sales2|True|True", F<Label>("labelServer").Text + "|" + F<Label>("labelOlap").Text
                         + "|" + F<LinkLabel>("linkLabelServer").Enabled + "|" + F<LinkLabel>("linkLabelOlap").Enabled);
                     Assert.DoesNotContain(F<TextBox>("tbOlap"), F<UIComponents.XPPanel>("xpPanel1").Controls.Cast<Control>());
@@ -225,7 +169,7 @@ namespace MagicCells.Tests
             try
             {
                 string shown = null;
-                Host.RunAnswering(() => Host.Call(Pane(), "buttonSelect_Click", F<Button>("buttonSelect"), EventArgs.Empty), form =>
+                Host.Answer(() => Host.Call(Host.Pane, "buttonSelect_Click", F<Button>("buttonSelect"), EventArgs.Empty), form =>
                 {
                     TextBox server = Host.Field<TextBox>(form, "textBoxServer"), db = Host.Field<TextBox>(form, "textBoxDb");
                     shown = server.Text + "|" + db.Text;
@@ -248,23 +192,23 @@ namespace MagicCells.Tests
             {
                 Host.Run(() =>
                 {
-                    Host.Call(Pane(), "linkLabelFormat_Click", F<LinkLabel>("linkLabelFormat"), EventArgs.Empty);
+                    Host.Call(Host.Pane, "linkLabelFormat_Click", F<LinkLabel>("linkLabelFormat"), EventArgs.Empty);
                     ComboBox cb = F<ComboBox>("cbFormat");
                     Assert.Equal(format, cb.SelectedItem);
                     cb.SelectedItem = "Classic";
-                    Host.Call(Pane(), "cbFormat_DropDownClosed", cb, EventArgs.Empty);
-                    Assert.Equal("Classic|Classic", F<Label>("labelFormat").Text + "|" + Pane().GetSelectedFormat());
+                    Host.Call(Host.Pane, "cbFormat_DropDownClosed", cb, EventArgs.Empty);
+                    Assert.Equal("Classic|Classic", F<Label>("labelFormat").Text + "|" + Host.Pane.GetSelectedFormat());
                 });
                 Assert.Equal("Classic", Saved(s => s.format));
 
-                List<string> texts = Answering(() =>
+                List<string> texts = Host.Answer(() =>
                 {
-                    Host.Call(Pane(), "linkLabelLang_Click", F<LinkLabel>("linkLabelLang"), EventArgs.Empty);
+                    Host.Call(Host.Pane, "linkLabelLang_Click", F<LinkLabel>("linkLabelLang"), EventArgs.Empty);
                     ComboBox cb = F<ComboBox>("cbLang");
                     Assert.Equal("nl-NL, en-US", string.Join(", ", cb.Items.Cast<System.Globalization.CultureInfo>().Select(c => c.Name)));
                     cb.SelectedIndex = 1;
-                    Host.Call(Pane(), "cbLang_DropDownClosed", cb, EventArgs.Empty);
-                }, form => Press(form, "OK"));
+                    Host.Call(Host.Pane, "cbLang_DropDownClosed", cb, EventArgs.Empty);
+                }, form => Host.Press(form, "OK"));
                 Assert.Single(texts);
                 Assert.StartsWith("Melding|", texts[0]);
                 Assert.Equal("English (United States)", Host.Run(() => F<Label>("labelLang").Text));
@@ -283,14 +227,14 @@ namespace MagicCells.Tests
             {
                 ChooseFolder(NewFolder(Cluster("Verkoop", "Omzet"), Cluster("Eigen Rapporten", "*Mijn")));
                 bool emptyRefused = true;
-                List<string> texts = Answering(() => Host.Call(Pane(), "checkBoxLock_Click", F<CheckBox>("checkBoxLock"), EventArgs.Empty),
+                List<string> texts = Host.Answer(() => Host.Call(Host.Pane, "checkBoxLock_Click", F<CheckBox>("checkBoxLock"), EventArgs.Empty),
                     form =>
                     {
                         emptyRefused = !Host.Field<Button>(form, "buttonOK").Enabled;
                         Host.Field<TextBox>(form, "textBoxPw").Text = "Geheim";
                         Host.Field<Button>(form, "buttonOK").PerformClick();
                     },
-                    form => Press(form, "OK"));
+                    form => Host.Press(form, "OK"));
                 Assert.True(emptyRefused);
                 Assert.Equal(2, texts.Count);
                 Assert.Contains("Rapporten zijn vergrendeld", texts[1]);
@@ -301,13 +245,13 @@ namespace MagicCells.Tests
                 Assert.Equal("Rapport Architect, Verwijderen, Hernoemen, Sluiten", Host.Run(() => Items("Mijn")));
 
                 // A wrong password (the comparison is case-sensitive) shows an error and keeps the lock.
-                texts = Answering(() => Unlock("geheim"), form => Press(form, "OK"));
+                texts = Host.Answer(() => Unlock("geheim"), form => Host.Press(form, "OK"));
                 Assert.StartsWith("Fout|", Assert.Single(texts));
                 Assert.Contains("Wachtwoord is onjuist", texts[0]);
                 Assert.Equal("True:00000:1", state());
                 Assert.Equal("Geheim", Saved(s => s.password));
 
-                texts = Answering(() => Unlock("Geheim"), form => Press(form, "OK"));
+                texts = Host.Answer(() => Unlock("Geheim"), form => Host.Press(form, "OK"));
                 Assert.Empty(texts);
                 Assert.Equal("False:11111:1", state());
                 Assert.Equal("", Saved(s => s.password));
@@ -315,30 +259,11 @@ namespace MagicCells.Tests
             finally { Restore(); }
         }
 
-        /// <summary>Right-clicks the report link with this text; returns the menu that opens.</summary>
-        static ContextMenuStrip Menu(string report)
-        {
-            ContextMenuStrip popup = F<ContextMenuStrip>("popup");
-            LinkLabel link = F<UIComponents.XPPanelGroup>("xpPanelGroup").Controls.OfType<UIComponents.XPPanel>().SelectMany(p => p.Controls[0].Controls.OfType<LinkLabel>())
-                .Single(l => l.Text == report);
-            // What a right-click on the link does (Control.WmContextMenu).
-            Host.Call(popup, "SetSourceControl", link);
-            popup.Show(link, Point.Empty);
-            return popup;
-        }
-
         static string Items(string report)
         {
-            ContextMenuStrip popup = Menu(report);
+            ContextMenuStrip popup = Host.Menu(report);
             popup.Close();
             return string.Join(", ", popup.Items.Cast<ToolStripItem>().Select(i => i.Text));
-        }
-
-        static void Menu(string report, string item)
-        {
-            ContextMenuStrip popup = Menu(report);
-            popup.Items.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
-            popup.Close();
         }
 
         [Fact]
@@ -350,9 +275,9 @@ namespace MagicCells.Tests
                 ChooseFolder(dir);
                 Host.Run(() =>
                 {
-                    Menu("Omzet", "Hernoemen");
+                    Host.Menu("Omzet", "Hernoemen");
                     Assert.Equal("Omzet", F<TextBox>("tbRename").Text);
-                    Type("tbRename", "tbRename_KeyDown", "Omzet 2", Keys.Return);
+                    Host.Type("tbRename", "tbRename_KeyDown", "Omzet 2", Keys.Return);
                 });
                 Assert.Equal("Verkoop: Omzet 2, Marge | Eigen Rapporten: Mijn", Host.Run(() => Shown()));
                 Assert.Equal("Verkoop: Omzet 2/Sales, Marge/Sales | Eigen Rapporten: *Mijn/Sales", Stored(dir));
@@ -360,8 +285,8 @@ namespace MagicCells.Tests
                 Assert.False(File.Exists(Path.Combine(dir, "Reports", "Omzet.xml")));
 
                 // Deleting asks first; the last report of a category takes the category with it.
-                List<string> texts = Answering(() => { Menu("Mijn", "Verwijderen"); Menu("Marge", "Verwijderen"); },
-                    form => Press(form, "Yes"), form => Press(form, "Yes"));
+                List<string> texts = Host.Answer(() => { Host.Menu("Mijn", "Verwijderen"); Host.Menu("Marge", "Verwijderen"); },
+                    form => Host.Press(form, "Yes"), form => Host.Press(form, "Yes"));
                 Assert.Equal(2, texts.Count);
                 Assert.Contains("Mijn verwijderen ?", texts[0]);
                 Assert.Equal("Verkoop: Omzet 2", Host.Run(() => Shown()));

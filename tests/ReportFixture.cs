@@ -70,15 +70,15 @@ namespace MagicCells.Tests
             {
                 Directory.CreateDirectory(Path.Combine(Host.Folder, "Reports"));
                 File.WriteAllText(Path.Combine(Path.Combine(Host.Folder, "Reports"), name + ".xml"), xml);
-                ReportPane pane = Pane;
+                ReportPane pane = Host.Pane;
                 pane.WriteReport("Sales", "Tests", name, false);
                 pane.ReReadSettings();
-                LinkLabel link = Links(pane).First(l => l.Links[0].Name == name);
+                LinkLabel link = Host.Links().First(l => l.Links[0].Name == name);
                 Host.App.ActiveWorkbook.Sheets.Add();
                 panes = Host.AddIn.CustomTaskPanes.Count;
                 click = () => Host.Call(pane, "ll_LinkClicked", link, new LinkLabelLinkClickedEventArgs(link.Links[0], MouseButtons.Left));
             });
-            Answering(click);
+            Message = Host.Answer(click, f => { }).FirstOrDefault();
             MagicSheetArea area = Host.Run(() => Host.AddIn.CustomTaskPanes.Count > panes ? Area(Host.AddIn.CustomTaskPanes[panes]) : null);
             if (area == null) throw new InvalidOperationException("No report area opened: " + Message);
             return area;
@@ -91,12 +91,9 @@ namespace MagicCells.Tests
         public static MagicSheetArea Generate(MagicSheetArea area)
         {
             Button apply = Host.Run(() => Host.Field<Button>(area.magicCells, "apply"));
-            Answering(() => Host.Call(area.magicCells, "apply_Click", apply, EventArgs.Empty));
+            Message = Host.Answer(() => Host.Call(area.magicCells, "apply_Click", apply, EventArgs.Empty), f => { }).FirstOrDefault();
             return area;
         }
-
-        /// <summary>The add-in's own task pane.</summary>
-        public static ReportPane Pane { get { return (ReportPane)Host.AddIn.CustomTaskPanes[0].Control; } }
 
         /// <summary>The active sheet's rows from A1, each as its cell values joined by "|" (numbers rounded to cents).</summary>
         public static string[] Cells(int rows, int columns)
@@ -109,31 +106,10 @@ namespace MagicCells.Tests
             });
         }
 
-        static void Answering(Action step)
-        {
-            Message = null;
-            Host.RunAnswering(step, delegate (Form form)
-            {
-                // Mono's message box draws its text; it keeps it in this field.
-                System.Reflection.FieldInfo text = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                Message = form.Text + "|" + (text != null ? text.GetValue(form) : "");
-                form.Close();
-            });
-        }
-
         static string Text(object value)
         {
             if (value is double) value = Math.Round((double)value, 2);
             return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) ?? "";
-        }
-
-        static System.Collections.Generic.IEnumerable<LinkLabel> Links(Control control)
-        {
-            foreach (Control child in control.Controls)
-            {
-                if (child is LinkLabel) yield return (LinkLabel)child;
-                foreach (LinkLabel l in Links(child)) yield return l;
-            }
         }
 
         // The area listens to its pane's VisibleChanged; that handler's target is the area.

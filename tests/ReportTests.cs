@@ -18,11 +18,6 @@ namespace MagicCells.Tests
             return Host.Field<Collection<FilterCombo>>(area, "filters")[i];
         }
 
-        static Excel.Range Cell(string address)
-        {
-            return ((Excel.Worksheet)Host.App.ActiveSheet).get_Range(address);
-        }
-
         [Fact]
         public void OpenReportShowsItsPaneAndGenerates()
         {
@@ -41,13 +36,13 @@ namespace MagicCells.Tests
             Reports.Generate(area);
             Assert.Equal(new[] { "(All)|Category|Sales Amount", "All||344799.95", "|Bikes|318267.24", "|Accessories|12444.04", "|Clothing|14088.67", "||" },
                 Reports.Cells(6, 3));
-            Host.Run(() => Assert.Same(area, Host.AddIn.ManageVisibility(Cell("B4"), false)));
+            Host.Run(() => Assert.Same(area, Host.AddIn.ManageVisibility(Host.Cell("B4"), false)));
         }
 
         [Fact]
         public void GenerateWritesRowsColumnsFormatsStylesOutlineAndFreeze()
         {
-            string format = Host.Run(() => Host.Field<Label>(Reports.Pane, "labelFormat").Text);
+            string format = Host.Run(() => Host.Field<Label>(Host.Pane, "labelFormat").Text);
             MagicSheetArea area = Reports.Open("Generate7", Reports.Xml(Reports.Product, "Subcategory", Reports.Sales + ";" + Reports.Quantity, Reports.Date));
             Host.Run(() => Host.Field<CheckBox>(area, "cbFreeze").Checked = true);
             ChooseFormat("Office");
@@ -65,13 +60,13 @@ namespace MagicCells.Tests
                 Reports.Cells(16, 7));
             Host.Run(() =>
             {
-                Assert.Contains("#,##0.00", (string)Cell("F3").NumberFormat);
-                Assert.Contains("#,##0.00", (string)Cell("D15").NumberFormat);
-                Assert.Equal("#,#;[Red]-#,#", Cell("G15").NumberFormat);
-                Assert.Equal(new object[] { true, "Calibri", 15853019 }, new[] { Cell("D2").Font.Bold, Cell("D2").Font.Name, Cell("D2").Interior.Color });
-                Assert.Equal(15853019, Cell("D4").Interior.Color);
-                Assert.Equal(16777215, Cell("D5").Interior.Color);
-                Assert.Equal("1 2 3 2 3", string.Join(" ", new[] { "A3", "A4", "A5", "A8", "A9" }.Select(a => Cell(a).OutlineLevel)));
+                Assert.Contains("#,##0.00", (string)Host.Cell("F3").NumberFormat);
+                Assert.Contains("#,##0.00", (string)Host.Cell("D15").NumberFormat);
+                Assert.Equal("#,#;[Red]-#,#", Host.Cell("G15").NumberFormat);
+                Assert.Equal(new object[] { true, "Calibri", 15853019 }, new[] { Host.Cell("D2").Font.Bold, Host.Cell("D2").Font.Name, Host.Cell("D2").Interior.Color });
+                Assert.Equal(15853019, Host.Cell("D4").Interior.Color);
+                Assert.Equal(16777215, Host.Cell("D5").Interior.Color);
+                Assert.Equal("1 2 3 2 3", string.Join(" ", new[] { "A3", "A4", "A5", "A8", "A9" }.Select(a => Host.Cell(a).OutlineLevel)));
                 Assert.Equal(2, Host.App.ActiveWindow.SplitRow);
                 Assert.True(Host.App.ActiveWindow.FreezePanes);
             });
@@ -81,10 +76,10 @@ namespace MagicCells.Tests
         {
             Host.Run(() =>
             {
-                Host.Call(Reports.Pane, "linkLabelFormat_Click", null, EventArgs.Empty);
-                ComboBox box = Host.Field<ComboBox>(Reports.Pane, "cbFormat");
+                Host.Call(Host.Pane, "linkLabelFormat_Click", null, EventArgs.Empty);
+                ComboBox box = Host.Field<ComboBox>(Host.Pane, "cbFormat");
                 box.SelectedItem = format;
-                Host.Call(Reports.Pane, "cbFormat_DropDownClosed", box, EventArgs.Empty);
+                Host.Call(Host.Pane, "cbFormat_DropDownClosed", box, EventArgs.Empty);
             });
         }
 
@@ -220,10 +215,8 @@ namespace MagicCells.Tests
         {
             Host.Run(() =>
             {
-                Host.Call(Reports.Pane, "labelServer_LinkClicked", null, null);
-                TextBox box = Host.Field<TextBox>(Reports.Pane, "tbServer");
-                box.Text = server;
-                Host.Call(Reports.Pane, "tbServer_KeyDown", box, new KeyEventArgs(Keys.Return));
+                Host.Call(Host.Pane, "labelServer_LinkClicked", null, null);
+                Host.Type("tbServer", "tbServer_KeyDown", server, Keys.Return);
             });
         }
     }
