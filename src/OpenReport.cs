@@ -11,19 +11,15 @@ namespace MagicCells
     /// </summary>
     public partial class OpenReport : Form
     {
-        private ReportPane pane;
-        private MagicSheetArea magicSheet;
         public String report;
 
         public OpenReport(ReportPane pane)
         {
-            this.pane = pane;
             this.InitializeComponent();
         }
 
         public void SetMagicSheet(MagicSheetArea magicSheet)
         {
-            this.magicSheet = magicSheet;
         }
 
         private void OpenReport_Load(object sender, EventArgs e)

@@ -18,7 +18,6 @@ namespace Microsoft.AnalysisServices.AdomdClient
     public sealed class PositionCollection : AdomdList<Position> { internal PositionCollection() { } }
     public sealed class MemberCollection : AdomdList<Member> { internal MemberCollection() { } }
     public sealed class CellCollection : AdomdList<Cell> { internal CellCollection() { } }
-    public sealed class CellPropertyCollection : NamedCollection<CellProperty> { internal CellPropertyCollection() : base(p => p.Name) { } }
 
     public sealed class Axis
     {
@@ -47,7 +46,6 @@ namespace Microsoft.AnalysisServices.AdomdClient
     {
         readonly Node node;
         internal Member(Node node, bool parentSameAsPrevious) { this.node = node; ParentSameAsPrevious = parentSameAsPrevious; }
-        public string Name { get { return node.Name; } }
         public string Caption { get { return node.Name; } }
         public string UniqueName { get { return node.UniqueName; } }
         public int LevelDepth { get { return node.Depth; } }
@@ -62,15 +60,10 @@ namespace Microsoft.AnalysisServices.AdomdClient
         {
             Value = value;
             FormattedValue = Format(value, format);
-            CellProperties.Add(new CellProperty("VALUE", Value));
-            CellProperties.Add(new CellProperty("FORMATTED_VALUE", FormattedValue));
-            CellProperties.Add(new CellProperty("FORE_COLOR", null));
-            CellProperties.Add(new CellProperty("BACK_COLOR", null));
         }
         /// <summary>A double, or null when no fact row contributes.</summary>
         public object Value { get; private set; }
         public string FormattedValue { get; private set; }
-        public CellPropertyCollection CellProperties { get; } = new CellPropertyCollection();
 
         // The measure's format string: the named formats the add-in knows, else a .NET pattern; "" when empty.
         static string Format(object value, string format)
@@ -86,12 +79,5 @@ namespace Microsoft.AnalysisServices.AdomdClient
                 default: return d.ToString(format, CultureInfo.CurrentCulture);
             }
         }
-    }
-
-    public sealed class CellProperty
-    {
-        internal CellProperty(string name, object value) { Name = name; Value = value; }
-        public string Name { get; private set; }
-        public object Value { get; private set; }
     }
 }

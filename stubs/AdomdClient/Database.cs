@@ -3,7 +3,7 @@
 //
 // Database file format (one file per database, <catalog>.xml in the server folder):
 //   <database>
-//     <cube name="Sales" [caption=".."]>
+//     <cube name="Sales">
 //       <dimension name="Date" [caption=".."]>
 //         <hierarchy name="Calendar" levels="Year,Quarter,Month" fact="d" [caption=".."] [origin="attribute"]>
 //           <m n="2023" [k="2023"]> <m n="Q1 2023" k="2023-Q1"> <m n="Jan 2023" k="2023-01"/> ... </m> </m>
@@ -72,7 +72,6 @@ namespace Microsoft.AnalysisServices.AdomdClient
         static CubeDef LoadCube(XmlElement ce)
         {
             var cube = new CubeDef { Name = ce.GetAttribute("name") };
-            cube.Caption = Attr(ce, "caption", cube.Name);
             var hiers = new List<Hierarchy>();
             var leafKeys = new List<Dictionary<string, int>>();
             foreach (XmlElement de in ce.SelectNodes("dimension"))

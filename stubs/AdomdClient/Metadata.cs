@@ -6,9 +6,9 @@ using System.Collections.Generic;
 
 namespace Microsoft.AnalysisServices.AdomdClient
 {
-    public enum CubeType { Cube, Dimension, Unknown }
+    public enum CubeType { Cube }
 
-    public enum HierarchyOrigin { None = 0, UserHierarchy = 1, AttributeHierarchy = 2, ParentChildHierarchy = 3 }
+    public enum HierarchyOrigin { UserHierarchy = 1, AttributeHierarchy = 2 }
 
     /// <summary>Read-only list with an int indexer (the base of every collection here).</summary>
     public abstract class AdomdList<T> : IEnumerable<T>
@@ -56,7 +56,6 @@ namespace Microsoft.AnalysisServices.AdomdClient
     {
         internal CubeDef() { }
         public string Name { get; internal set; }
-        public string Caption { get; internal set; }
         public CubeType Type { get { return CubeType.Cube; } }
         public DimensionCollection Dimensions { get; } = new DimensionCollection();
         public MeasureCollection Measures { get; } = new MeasureCollection();

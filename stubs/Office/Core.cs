@@ -16,7 +16,7 @@ namespace Microsoft.Office.Core
     public class CommandBars
     {
         readonly Dictionary<string, CommandBar> bars;
-        internal CommandBars(params string[] names) { bars = names.ToDictionary(n => n, n => new CommandBar(n), StringComparer.OrdinalIgnoreCase); }
+        internal CommandBars(params string[] names) { bars = names.ToDictionary(n => n, n => new CommandBar(), StringComparer.OrdinalIgnoreCase); }
 
         public CommandBar this[object Index]
         {
@@ -31,8 +31,7 @@ namespace Microsoft.Office.Core
 
     public class CommandBar
     {
-        internal CommandBar(string name) { Name = name; Controls = new CommandBarControls(); }
-        public string Name { get; }
+        internal CommandBar() { Controls = new CommandBarControls(); }
         public CommandBarControls Controls { get; }
     }
 

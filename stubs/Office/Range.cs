@@ -123,13 +123,6 @@ namespace Microsoft.Office.Interop.Excel
         public Borders Borders => new Borders(this);
         public FormatConditions FormatConditions => new FormatConditions(this);
 
-        /// <summary>Whether the first row is hidden (by Outline.ShowLevels or by setting it).</summary>
-        public object Hidden
-        {
-            get { return Sheet.hidden.ContainsKey(A.R1); }
-            set { foreach (Rect a in Areas) for (int r = a.R1; r <= a.R2; r++) Sheet.SetHidden(r, Convert.ToBoolean(value)); }
-        }
-
         /// <summary>Outline level of the first row: 1 when not grouped, +1 per Group.</summary>
         public object OutlineLevel => Sheet.Level(A.R1) + 1;
 

@@ -22,7 +22,6 @@ namespace Microsoft.Office.Interop.Excel
         internal Workbooks(Application app) { this.app = app; }
 
         public int Count => list.Count;
-        public Workbook this[object Index] => Index is string ? list.First(b => b.Name == (string)Index) : list[Convert.ToInt32(Index) - 1];
         public IEnumerator GetEnumerator() => list.ToList().GetEnumerator();
 
         /// <summary>A new workbook BookN with one sheet, made active.</summary>
@@ -86,7 +85,6 @@ namespace Microsoft.Office.Interop.Excel
         public string FullName => path ?? name;
         public string Path => path == null ? "" : System.IO.Path.GetDirectoryName(path);
         public Sheets Sheets { get; }
-        public Sheets Worksheets => Sheets;
         public IconSets IconSets { get; } = new IconSets();
         public CustomXMLParts CustomXMLParts { get; } = new CustomXMLParts();
 
@@ -160,9 +158,6 @@ namespace Microsoft.Office.Interop.Excel
         internal Sheets(Workbook book) { this.book = book; }
 
         public int Count => list.Count;
-        public object this[object Index] => Index is string
-            ? list.First(s => string.Equals(s.Name, (string)Index, StringComparison.OrdinalIgnoreCase))
-            : list[Convert.ToInt32(Index) - 1];
         public IEnumerator GetEnumerator() => list.ToList().GetEnumerator();
 
         /// <summary>

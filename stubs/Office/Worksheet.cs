@@ -90,8 +90,6 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
-        public void Activate() { Application.ActivateSheet(this); }
-
         /// <summary>The block from the first to the last cell holding a value (A1 when none).</summary>
         public Range UsedRange
         {
