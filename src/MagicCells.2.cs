@@ -101,10 +101,10 @@ namespace MagicCells
                 if (!bNext)
                 {
                     // Descend into the first child to reach the wanted depth. A leaf above that
-                    // depth resumes from its parent's next sibling.
+                    // depth resumes from its own next sibling.
                     if (node.FirstNode == null)
                     {
-                        return NextGlobalSibling(node.Parent, level, true);
+                        return NextGlobalSibling(node, level, true);
                     } else
                     {
                         return NextGlobalSibling(node.FirstNode, level, false);
@@ -118,10 +118,10 @@ namespace MagicCells
                     } else
                     {
                         // The next sibling is entered through its first child. If that sibling has
-                        // no children, the search climbs again instead of returning the sibling.
+                        // no children, the search moves on past it.
                         if (node.NextNode.FirstNode == null)
                         {
-                            return NextGlobalSibling(node.Parent, level, true);
+                            return NextGlobalSibling(node.NextNode, level, true);
                         } else
                         {
                             return NextGlobalSibling(node.NextNode.FirstNode, level, false);
@@ -217,7 +217,7 @@ namespace MagicCells
             for (int i = firstdigit; i >= 0; i--)
             {
                 l = (int)fmt[i] - 65 + 1;
-                c = c + l + (i * 26);
+                c = c + l * (int)Math.Pow(26, firstdigit - i);
             }
             r = int.Parse(fmt.Substring(firstdigit + 1));
             c1 = c;
@@ -225,9 +225,9 @@ namespace MagicCells
         }
 
         /// <summary>
-        /// Builds a reference from a column and row. One "Z" is emitted per full 26, then a letter
-        /// for the remainder, for example (7, 3) gives "C7". A column or row of zero or less is
-        /// left out of the string.
+        /// Builds a reference from a column and row. The column's letters come first, for example
+        /// (7, 3) gives "C7" and (1, 27) gives "AA1". A column or row of zero or less is left out
+        /// of the string.
         /// </summary>
         private static string FmtRange(int r1, int c1)
         {
@@ -235,11 +235,11 @@ namespace MagicCells
             if (c1 > 0)
             {
                 int n, c;
-                for (n = c1 / 26, c = 0; c < n; c++)
+                if ((n = (c1 - 1) / 26) > 0)
                 {
-                    s = s + "Z";
+                    s = FmtRange(0, n);
                 }
-                c = c1 % 26;
+                c = (c1 - 1) % 26 + 1;
                 if (c > 0)
                 {
                     s = s + Convert.ToChar(c + 65 - 1);
@@ -473,19 +473,23 @@ namespace MagicCells
             int ja = 1;
             int ka = 0;
 
+            // Every page repeats the column captions; the members of one position share its cell.
+            for (int page = 0; page < YZ.Positions.Count; page++)
             foreach (Position XP in XL.Positions)
             {
                 foreach (Member XM in XP.Members)
                 {
-                    a[0, ja++] = XM.Caption;
+                    a[0, ja] = (a[0, ja] == null ? "" : a[0, ja] + " ") + XM.Caption;
                 }
+                ja++;
             } //xl positions
             foreach (Position YP in YL.Positions)
             {
                 foreach (Member YM in YP.Members)
                 {
-                    a[ia++, 0] = YM.Caption;
+                    a[ia, 0] = (a[ia, 0] == null ? "" : a[ia, 0] + " ") + YM.Caption;
                 }
+                ia++;
             } //yl positions
             
             // Row 0 and column 0 hold the captions, so the values start at index 1. ka is the

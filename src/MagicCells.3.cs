@@ -235,9 +235,9 @@ namespace MagicCells
                                 MagicRow mr = magicRows[drillnodedata.magicRowNr];
                                 String drilldim = mr.dimension.Name;
                                 String drillhier = mr.hierarchy.Name;
-                                String drilllevel = mr.hierarchy.Levels[level + 1].Name;
+                                String drilllevel = mr.hierarchy.Levels[mem_row.LevelDepth].Name;
                                 magicrow = GenRow(drilldim, drillhier, drilllevel).SetOutline();
-                                magicrow.nr = level + 1;
+                                magicrow.nr = mr.nr + mem_row.LevelDepth - mr.level.LevelNumber;
                             }
                             // Hidden rows still take part in the tree but get no column and no
                             // title, so level only counts visible columns.
@@ -353,8 +353,8 @@ namespace MagicCells
                         {
                             Measure measure = null;
                             // Looks up the cube measure by unique name to read its format. A
-                            // measure not found adds no entry, which moves later formats to the
-                            // wrong index.
+                            // measure not found, such as a calculated one, gets an empty format so
+                            // later formats keep their index.
                             foreach (Measure me in cube.Measures)
                             {
                                 if (me.UniqueName == mem_ms.UniqueName)
@@ -377,6 +377,10 @@ namespace MagicCells
                                 {
                                     measureFormats.Add("");
                                 }
+                            }
+                            else
+                            {
+                                measureFormats.Add("");
                             }
                         }
                     }

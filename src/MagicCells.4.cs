@@ -569,6 +569,7 @@ namespace MagicCells
             {
                 busy = false;
                 refreshing = false;
+                MessageBox.Show(e.Message, "MagicCells: Errormessage", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             Globals.ThisAddIn.waitDlg.Hide();
         }
@@ -716,10 +717,10 @@ namespace MagicCells
                                                 // Criteria 2 and 3 both use the standard value as
                                                 // threshold, so the middle icon covers only values
                                                 // at the standard.
-                                                iconSetCondition.IconCriteria[2].Operator = 5;
+                                                iconSetCondition.IconCriteria[2].Operator = 7;
                                                 iconSetCondition.IconCriteria[2].Value = this.standardvalues[std_row, std_col].standard;
                                                 iconSetCondition.IconCriteria[3].Type = Microsoft.Office.Interop.Excel.XlConditionValueTypes.xlConditionValueNumber;
-                                                iconSetCondition.IconCriteria[3].Operator = 7;
+                                                iconSetCondition.IconCriteria[3].Operator = 5;
                                                 iconSetCondition.IconCriteria[3].Value = this.standardvalues[std_row, std_col].standard;
                                             }
                                         }

@@ -51,11 +51,11 @@ namespace MagicCells
 
 			// Whole rows are copied so that row-level formatting comes along, not just the block's
 			// cells.
+			clone.range.EntireRow.ClearFormats();
 			range.EntireRow.Copy(Type.Missing);
 			try
 			{ clone.range.EntireRow.PasteSpecial(XlPasteType.xlPasteFormats, XlPasteSpecialOperation.xlPasteSpecialOperationNone, Type.Missing, Type.Missing); }
 			catch { } //No clipboard error
-			clone.range.EntireRow.ClearFormats();
 
 			// Copying with a destination puts the source block's cells straight into clone.range.
 			range.Copy(((Range)clone.range));
@@ -197,7 +197,6 @@ namespace MagicCells
 
 			clone.visibleMagicRowCount = visibleMagicRowCount;
 			clone.iTotals = iTotals;
-			clone.rootNode = rootNode;
 			clone.infoValues = (object[,])infoValues.Clone();
 			clone.maxCols = maxCols;
 			// The format strings are copied into a new collection so that adding or removing
@@ -424,29 +423,32 @@ namespace MagicCells
 					System.Windows.Forms.Application.DoEvents();
 				}
 
-				info.Text = ThisAddIn.str("Writing Levelranges");
-				progressBar.Value = 0;
-				progressBar.Step = 1;
-				progressBar.Maximum = levelranges.GetLength(0);
-
-				writer.WriteStartElement("LevelRanges");
-				// Null entries still produce an empty Col element, so the indexes line up with
-				// Count.
-				writer.WriteElementString("Count", levelranges.Length.ToString());
-				foreach (LevelRangeInfo lri in levelranges)
+				if (levelranges != null)
 				{
-					writer.WriteStartElement("Col");
-					if (lri != null)
-						lri.WriteXml(writer);
+					info.Text = ThisAddIn.str("Writing Levelranges");
+					progressBar.Value = 0;
+					progressBar.Step = 1;
+					progressBar.Maximum = levelranges.GetLength(0);
 
-					writer.WriteEndElement();
+					writer.WriteStartElement("LevelRanges");
+					// Null entries still produce an empty Col element, so the indexes line up with
+					// Count.
+					writer.WriteElementString("Count", levelranges.Length.ToString());
+					foreach (LevelRangeInfo lri in levelranges)
+					{
+						writer.WriteStartElement("Col");
+						if (lri != null)
+							lri.WriteXml(writer);
 
-					progressBar.PerformStep();
+						writer.WriteEndElement();
+
+						progressBar.PerformStep();
+						System.Windows.Forms.Application.DoEvents();
+					}
+					writer.WriteEndElement(); //LevelRanges
+					info.Text = ThisAddIn.str("Writing ...");
 					System.Windows.Forms.Application.DoEvents();
 				}
-				writer.WriteEndElement(); //LevelRanges
-				info.Text = ThisAddIn.str("Writing ...");
-				System.Windows.Forms.Application.DoEvents();
 
 				writer.WriteElementString("Levelrange", levelrange.ToString());
 
@@ -506,6 +508,7 @@ namespace MagicCells
 					writer.WriteEndElement(); // InfoValues
 				}
 				writer.WriteStartElement("MeasureFormats");
+				if (measureFormats != null)
 				foreach (string s in measureFormats)
 				{
 					writer.WriteElementString("Fmt", s);

@@ -1008,11 +1008,9 @@ namespace MagicCells
                             borders.EdgeTop.ApplyTo(rr.Borders[XlBordersIndex.xlEdgeTop]);
 						}
 
-						// Inside horizontal borders are applied only when the last row is more
-						// than one row below the first, that is, when the span covers at least
-						// three rows. A two-row range skips them even though it has one inner
-						// edge.
-						if(borders.InsideHorizontal != null && r > 1)
+						// Inside horizontal borders are applied only when the last row is below
+						// the first, that is, when the span has at least one inner edge.
+						if(borders.InsideHorizontal != null && r > 0)
 						{
 							borders.InsideHorizontal.ApplyTo(rr.Borders[XlBordersIndex.xlInsideHorizontal]);
 						}
@@ -1043,9 +1041,10 @@ namespace MagicCells
 
 				// Excel rejects a range address string of 255 characters or more, so the pending
 				// union is applied and cleared before the new block would push it over that
-				// length. For example, with 250 characters pending and "$A$1:$B$2" (9 characters)
-				// to add, the pending text is flushed first and the block starts a fresh batch.
-				if(range_fmt.Length + fmt.Length >= 255)
+				// length, counting the separator. For example, with 250 characters pending and
+				// "$A$1:$B$2" (9 characters) to add, the pending text is flushed first and the
+				// block starts a fresh batch.
+				if(range_fmt.Length + fmt.Length + 1 >= 255)
 				{
 					FlushApply();
 				}
@@ -1054,8 +1053,7 @@ namespace MagicCells
 				{
 					// Blocks are joined with the culture's list separator rather than a hard-coded
 					// comma, because get_Range parses the address in the current locale, where the
-					// separator may be ";". The separator is added only after the flush check, so
-					// a flush can leave the length slightly under the limit.
+					// separator may be ";".
 					fmt = fmt.Insert(0, System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator);
 				}
 

@@ -311,7 +311,7 @@ namespace MagicCells
 			public void AddRange(int r1, int c1, int r2, int c2)
 			{
 				string fmt = FmtRange(r1, c1) + ":" + FmtRange(r2, c2);
-				if (pending.Length + fmt.Length >= 255)
+				if (pending.Length + fmt.Length + 1 >= 255)
 				{
 					FlushRange();
 				}

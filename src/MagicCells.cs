@@ -607,7 +607,7 @@ namespace MagicCells
 			MagicCells mcells             = (MagicCells)mc;
 			mcells.ExecuteQueries();
 			mcells.threadIsBusy           = false;
-			ThisAddIn.threadIsBusy--;
+			Interlocked.Decrement(ref ThisAddIn.threadIsBusy);
 		}
 		/// <summary>
 		/// With an active qualify condition, rows at or beyond the qualify level end the layout;
@@ -781,7 +781,7 @@ namespace MagicCells
 				queries.Add(this.AddMdxQuery(prevColSession, prevRowSession));
 				this.EnableFilters(false);
 				this.threadIsBusy         = true;
-				ThisAddIn.threadIsBusy++;
+				Interlocked.Increment(ref ThisAddIn.threadIsBusy);
 				apply.Text                = ThisAddIn.str("Onderbreken");
 				// The queries run on a separate STA thread; this UI thread pumps messages below so
 				// the timer, the cancel click and Excel stay responsive.
@@ -811,6 +811,7 @@ namespace MagicCells
 				}
 			} catch (Exception ex) {
 				Trace.TraceInformation(ex.Message);
+				MessageBox.Show(ex.Message, "MagicCells: Errormessage");
 			} finally {
 				apply.Text                = ThisAddIn.str("Genereren");
 				apply.Enabled             = true;

@@ -52,6 +52,13 @@ namespace MagicCells.Tests
             })[0];
         }
 
+        /// <summary>The area's level ranges, one "a,b" list per level ("-" for none), joined by ";".</summary>
+        static string LevelRanges(MagicSheetArea area)
+        {
+            return Host.Run(() => string.Join(";", Host.Field<MagicCells.LevelRangeInfo[]>(area.magicCells, "levelranges").Select(l => l == null ? "-"
+                : string.Join(",", l.ranges.Select(r => r.get_Address(false, false, Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing))))));
+        }
+
         /// <summary>Report on Product with Category as its last level, Quantity, generated at A1 of a new sheet.</summary>
         static MagicSheetArea ProductArea(string name)
         {
@@ -111,8 +118,14 @@ namespace MagicCells.Tests
             Assert.Equal(shown, Rows(10, 4));
 
             Menu(Host.Cell("B3"), "Kopiëren naar nieuw werkblad");
-            Assert.NotSame(sheet, Host.Run(() => Host.App.ActiveSheet));
+            Excel.Worksheet copy = Host.Run(() => (Excel.Worksheet)Host.App.ActiveSheet);
+            Assert.NotSame(sheet, copy);
             Assert.Equal(shown, Rows(10, 4));
+
+            // A drill on the source leaves the copy's tree as it was: its formats stay on its own rows.
+            Host.Run(() => { Host.App.ActivateSheet(sheet); Host.App.DoubleClick(Host.Cell("B7")); Host.App.ActivateSheet(copy); });
+            Standard(Host.Cell("D4"), "250");
+            Assert.Equal("1 1 0 0", string.Join(" ", new[] { "D4", "D6", "D8", "D9" }.Select(a => Host.Run(() => Host.Cell(a).FormatConditions.Count))));
 
             Host.Run(() => Host.App.ActivateSheet(sheet));
             Menu(Host.Cell("B3"), "Rapport verwijderen");
@@ -197,12 +210,21 @@ namespace MagicCells.Tests
             {
                 MagicCells mc = a.magicCells;
                 return Host.Field<bool>(mc, "qualifySubtotals") + " " + string.Join(",", mc.magicRowsUsed.Select(r => r.level.Caption))
-                    + " " + Host.Field<MagicCells.MagicMeasure>(mc, "qualifyMeasure").UniqueName + " " + string.Join(";",
-                        Host.Field<MagicCells.LevelRangeInfo[]>(mc, "levelranges").Select(l => l == null ? "-" : string.Join(",",
-                            l.ranges.Select(r => r.get_Address(false, false, Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing)))));
-            });
+                    + " " + Host.Field<MagicCells.MagicMeasure>(mc, "qualifyMeasure").UniqueName;
+            }) + " " + LevelRanges(a);
             Assert.Equal("True (All),Category [Measures].[Quantity] C2;C3:C4;-;-", model(area));
             Assert.Equal(model(area), model(copy));
+        }
+
+        [Fact]
+        public void WiderThan26Columns_LevelRangesEndAtTheLastColumnAlsoInACopy()
+        {
+            MagicSheetArea area = Reports.Generate(Reports.Open("Area Wide", Reports.Xml(Reports.Customer, "Country", Reports.Sales + ";" + Reports.Quantity, Reports.Date + ".[Month]")));
+            Assert.Equal("Dec 2024", Host.Run(() => Host.Cell("AW1").Value2));
+            Standard(Host.Cell("C4"), "20");
+            Assert.Equal("C3:AX3;C4:AX7;-", LevelRanges(area));
+            Menu(Host.Cell("B3"), "Kopiëren naar nieuw werkblad");
+            Assert.Equal("C3:AX3;C4:AX7;-", LevelRanges(Host.Run(() => Host.AddIn.ManageVisibility(Host.Cell("B4"), false))));
         }
 
         [Fact]
