@@ -319,6 +319,7 @@ namespace MagicCells
                         }
                     }
 
+                    row_drilldown = "";
                     r = field.SelectSingleNode("drilldown/level");
                     if (r != null)
                     {
@@ -328,8 +329,6 @@ namespace MagicCells
                     //	Werkblad
                     if (sheetarea != null)
                     {
-                        // row_drilldown is not reset per field, so a field without drilldown/level
-                        // gets the level of the field before it.
                         sheetarea.AddRow(row_hierarchy, row_drilldown, rolladen);
                     }
                 }
@@ -459,6 +458,13 @@ namespace MagicCells
                         if (builder != null)
                         {
                             TreeNode node = builder.SearchNode(column_hierarchy, nexttocol_value);
+                            if (node != null)
+                            {
+                                RowProperty rowProperty = new RowProperty();
+                                rowProperty.level = (Level)node.Tag;
+                                rowProperty.nextto = true;
+                                builder.RowProperties.Add(rowProperty.level.UniqueName, rowProperty);
+                            }
                         }
                     }
                     // Werkblad
@@ -686,8 +692,8 @@ namespace MagicCells
                     Hierarchy hier = (Hierarchy)cn.Tag;
                     writer.WriteElementString("caption", hier.Caption);
                     writer.WriteElementString("cubefield", hier.UniqueName);
-                    // Column levels are looked up in RowProperties and written as nexttorow, while
-                    // the reader looks for nexttocol under columns, so these do not round-trip.
+                    // Column levels are looked up in RowProperties, where the reader puts the
+                    // nexttocol levels.
                     foreach (Level lv in hier.Levels)
                     {
                         int index = builder.RowProperties.IndexOfKey(lv.UniqueName);
@@ -696,7 +702,7 @@ namespace MagicCells
                             RowProperty rv = (RowProperty)builder.RowProperties.GetByIndex(index);
                             if (rv.nextto)
                             {
-                                writer.WriteElementString("nexttorow", "[" + lv.Name + "]");
+                                writer.WriteElementString("nexttocol", "[" + lv.Name + "]");
                             }
                         }
                     }

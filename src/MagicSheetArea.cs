@@ -40,14 +40,15 @@ namespace MagicCells {
         private string cube;
 
         /// <summary>
-        /// These controls are disabled while generation runs and enabled again when it finishes.
+        /// These controls are disabled while generation runs and enabled again when it finishes;
+        /// the outline slider and its label only while outlining is on.
         /// </summary>
         private void EnableControls(bool enabled) {
             cbClear.Enabled = enabled;
             cbFreeze.Enabled = enabled;
             cbOutline.Enabled = enabled;
-            tbOutline.Enabled = enabled;
-            lOutline.Enabled = enabled;
+            tbOutline.Enabled = enabled && outline;
+            lOutline.Enabled = enabled && outline;
         }
         /// <summary>
         /// The order of the filters sets their order in the pane and in the saved XML.
@@ -126,11 +127,12 @@ namespace MagicCells {
             // characters. A digit suffix is appended while the name is taken, and the base is cut
             // when needed so the result stays within 31. For example, a taken 31-character name at
             // i = 1 becomes its first 30 characters plus "1".
-            for (int i = 1; (ExistsSheetName(name) || i > 500); i++) {
-                if (name.Length + i.ToString().Length < 31) {
-                    name = name + i.ToString();
+            string basename = name;
+            for (int i = 1; (ExistsSheetName(name) && i <= 500); i++) {
+                if (basename.Length + i.ToString().Length < 31) {
+                    name = basename + i.ToString();
                 } else {
-                    name = name.Substring(0, 31-i.ToString().Length);
+                    name = basename.Substring(0, 31-i.ToString().Length);
                     name = name + i.ToString();
                 }
             }
@@ -498,6 +500,7 @@ namespace MagicCells {
             msa.SetButton();
             msa.cbFreeze.Checked = cbFreeze.Checked;
             msa.cbClear.Checked = cbClear.Checked;
+            msa.cbOutline.Checked = cbOutline.Checked;
             // Maximum and Minimum are copied before Value so the copied value lies inside the
             // TrackBar range.
             msa.tbOutline.Maximum = tbOutline.Maximum;
@@ -531,6 +534,7 @@ namespace MagicCells {
             // bool.Parse.
             writer.WriteElementString("Freeze", cbFreeze.Checked.ToString());
             writer.WriteElementString("Clear", cbClear.Checked.ToString());
+            writer.WriteElementString("Outline", cbOutline.Checked.ToString());
             writer.WriteElementString("OutlineMax", tbOutline.Maximum.ToString());
             writer.WriteElementString("OutlineValue", tbOutline.Value.ToString());
             writer.WriteElementString("OutlineText", lOutline.Text);
@@ -581,10 +585,12 @@ namespace MagicCells {
 
             sheetNav = nav.SelectSingleNode("Freeze");
             // bool.Parse reads the "True"/"False" text written by WriteXml. Setting Checked fires
-            // CheckedChanged, which also updates freezeTitle and clearScreen.
+            // CheckedChanged, which also updates freezeTitle, clearScreen and outline.
             if (sheetNav != null) this.cbFreeze.Checked = bool.Parse(sheetNav.Value);
             sheetNav = nav.SelectSingleNode("Clear");
             if (sheetNav != null) this.cbClear.Checked = bool.Parse(sheetNav.Value);
+            sheetNav = nav.SelectSingleNode("Outline");
+            if (sheetNav != null) this.cbOutline.Checked = bool.Parse(sheetNav.Value);
 
             sheetNav = nav.SelectSingleNode("OutlineMax");
             if (sheetNav != null) {

@@ -189,6 +189,39 @@ namespace MagicCells.Tests
             Assert.NotNull(Load("Reports.xml").SelectSingleNode("content/reportcluster/report[name='" + own + "']/custom"));
         }
 
+        /// <summary>Opens the report on a sheet, then in the Architect from its link's menu, and saves it over.</summary>
+        static XmlDocument Resave(string name, string xml)
+        {
+            Reports.Open(name, xml);
+            Host.Answer(() => Host.Menu(name, "Rapport Architect"),
+                delegate (Form f)
+                {
+                    Get<Button>(f, "buttonSaveAs").PerformClick();
+                    Get<Button>(f, "buttonClose").PerformClick();
+                },
+                f => Get<Button>(f, "buttonSave").PerformClick(),
+                f => Host.Press(f, "Yes"));
+            return Load("Reports", name + ".xml");
+        }
+
+        /// <summary>A later row field saved with an empty drilldown gets its own last level, not the earlier field's.</summary>
+        [Fact]
+        public void Job4_LaterRowFieldWithoutDrilldown_KeepsItsOwnLevels()
+        {
+            string xml = Reports.Xml(Reports.Date, "Quarter").Replace("</field></row>",
+                "</field><field><caption>P</caption><cubefield>" + Reports.Product + "</cubefield><drilldown /></field></row>");
+            Assert.Equal("Product", Value(Resave(Unique("Twee rijen"), xml), "report/row/field/drilldown/level"));
+        }
+
+        /// <summary>The column hierarchy's side-by-side level is read and saved again.</summary>
+        [Fact]
+        public void Job4_ColumnNextToLevel_IsKept()
+        {
+            string xml = Reports.Xml(Reports.Date, "Year", Reports.Quantity, Reports.Product)
+                .Replace("<drilldown /></field></column>", "<nexttocol>[Category]</nexttocol><drilldown /></field></column>");
+            Assert.Equal("[Category]", Value(Resave(Unique("Kolom naast"), xml), "report/column/field/nexttocol"));
+        }
+
         /// <summary>Save as without a measure, then without a report name: the messages, the dialog stays, nothing is written.</summary>
         [Fact]
         public void Save_NeedsAMeasureAndAReportName()

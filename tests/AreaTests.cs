@@ -98,7 +98,7 @@ namespace MagicCells.Tests
         [Fact]
         public void RefreshCopyRemove_FromTheCellMenu()
         {
-            Reports.Generate(Reports.Open("Area Menu", Reports.Xml(Reports.Customer, "Country", Reports.Quantity)));
+            MagicSheetArea area = Reports.Generate(Reports.Open("Area Menu", Reports.Xml(Reports.Customer, "Country", Reports.Quantity)));
             Excel.Worksheet sheet = Host.Run(() => (Excel.Worksheet)Host.App.ActiveSheet);
             Host.Run(() => Host.App.DoubleClick(Host.Cell("B3")));
             const string shown = "(All)|Country|City|Quantity\nAll|||1920\n|Netherlands||721\n||Amsterdam|260\n||Rotterdam|236\n"
@@ -110,9 +110,13 @@ namespace MagicCells.Tests
             Menu(Host.Cell("B3"), "Rapport verversen");
             Assert.Equal(shown, Rows(10, 4));
 
+            // The copy keeps outlining off.
+            Host.Run(() => Host.Field<CheckBox>(area, "cbOutline").Checked = false);
             Menu(Host.Cell("B3"), "Kopiëren naar nieuw werkblad");
             Assert.NotSame(sheet, Host.Run(() => Host.App.ActiveSheet));
             Assert.Equal(shown, Rows(10, 4));
+            MagicSheetArea copy = Host.Run(() => Host.Field<System.Collections.Generic.List<MagicSheetArea>>(Host.AddIn, "areas").Last());
+            Assert.Equal("False False", Host.Run(() => copy.outline + " " + Host.Field<CheckBox>(copy, "cbOutline").Checked));
 
             Host.Run(() => Host.App.ActivateSheet(sheet));
             Menu(Host.Cell("B3"), "Rapport verwijderen");
@@ -186,6 +190,7 @@ namespace MagicCells.Tests
 
             MagicSheetArea copy = Host.Run(() =>
             {
+                Host.Field<CheckBox>(area, "cbOutline").Checked = false;
                 StringBuilder xml = new StringBuilder();
                 using (XmlWriter writer = XmlWriter.Create(xml)) area.WriteXml(writer);
                 MagicSheetArea read = new MagicSheetArea(Host.Pane);
@@ -203,6 +208,7 @@ namespace MagicCells.Tests
             });
             Assert.Equal("True (All),Category [Measures].[Quantity] C2;C3:C4;-;-", model(area));
             Assert.Equal(model(area), model(copy));
+            Assert.False(Host.Run(() => copy.outline));
         }
 
         [Fact]
