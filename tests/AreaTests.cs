@@ -105,7 +105,7 @@ namespace MagicCells.Tests
         [Fact]
         public void RefreshCopyRemove_FromTheCellMenu()
         {
-            Reports.Generate(Reports.Open("Area Menu", Reports.Xml(Reports.Customer, "Country", Reports.Quantity)));
+            MagicSheetArea area = Reports.Generate(Reports.Open("Area Menu", Reports.Xml(Reports.Customer, "Country", Reports.Quantity)));
             Excel.Worksheet sheet = Host.Run(() => (Excel.Worksheet)Host.App.ActiveSheet);
             Host.Run(() => Host.App.DoubleClick(Host.Cell("B3")));
             const string shown = "(All)|Country|City|Quantity\nAll|||1920\n|Netherlands||721\n||Amsterdam|260\n||Rotterdam|236\n"
@@ -117,10 +117,14 @@ namespace MagicCells.Tests
             Menu(Host.Cell("B3"), "Rapport verversen");
             Assert.Equal(shown, Rows(10, 4));
 
+            // The copy keeps outlining off.
+            Host.Run(() => Host.Field<CheckBox>(area, "cbOutline").Checked = false);
             Menu(Host.Cell("B3"), "Kopiëren naar nieuw werkblad");
             Excel.Worksheet copy = Host.Run(() => (Excel.Worksheet)Host.App.ActiveSheet);
             Assert.NotSame(sheet, copy);
             Assert.Equal(shown, Rows(10, 4));
+            MagicSheetArea copy = Host.Run(() => Host.Field<System.Collections.Generic.List<MagicSheetArea>>(Host.AddIn, "areas").Last());
+            Assert.Equal("False False", Host.Run(() => copy.outline + " " + Host.Field<CheckBox>(copy, "cbOutline").Checked));
 
             // A drill on the source leaves the copy's tree as it was: its formats stay on its own rows.
             Host.Run(() => { Host.App.ActivateSheet(sheet); Host.App.DoubleClick(Host.Cell("B7")); Host.App.ActivateSheet(copy); });
@@ -199,6 +203,7 @@ namespace MagicCells.Tests
 
             MagicSheetArea copy = Host.Run(() =>
             {
+                Host.Field<CheckBox>(area, "cbOutline").Checked = false;
                 StringBuilder xml = new StringBuilder();
                 using (XmlWriter writer = XmlWriter.Create(xml)) area.WriteXml(writer);
                 MagicSheetArea read = new MagicSheetArea(Host.Pane);
@@ -214,6 +219,7 @@ namespace MagicCells.Tests
             }) + " " + LevelRanges(a);
             Assert.Equal("True (All),Category [Measures].[Quantity] C2;C3:C4;-;-", model(area));
             Assert.Equal(model(area), model(copy));
+            Assert.False(Host.Run(() => copy.outline));
         }
 
         [Fact]
