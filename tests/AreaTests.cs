@@ -123,8 +123,8 @@ namespace MagicCells.Tests
             Excel.Worksheet copy = Host.Run(() => (Excel.Worksheet)Host.App.ActiveSheet);
             Assert.NotSame(sheet, copy);
             Assert.Equal(shown, Rows(10, 4));
-            MagicSheetArea copy = Host.Run(() => Host.Field<System.Collections.Generic.List<MagicSheetArea>>(Host.AddIn, "areas").Last());
-            Assert.Equal("False False", Host.Run(() => copy.outline + " " + Host.Field<CheckBox>(copy, "cbOutline").Checked));
+            MagicSheetArea copied = Host.Run(() => Host.Field<System.Collections.Generic.List<MagicSheetArea>>(Host.AddIn, "areas").Last());
+            Assert.Equal("False False", Host.Run(() => copied.outline + " " + Host.Field<CheckBox>(copied, "cbOutline").Checked));
 
             // A drill on the source leaves the copy's tree as it was: its formats stay on its own rows.
             Host.Run(() => { Host.App.ActivateSheet(sheet); Host.App.DoubleClick(Host.Cell("B7")); Host.App.ActivateSheet(copy); });
