@@ -130,13 +130,13 @@ namespace MagicCells
             this.QualityType.Items.Add("BottomCount");
             this.QualityType.Items.Add("Filter");
 
-            // Level and measure are restored before the type so the type handler finds them set
-            // and does not replace them with defaults. qualifytypeIndex starts at 0, so a new
-            // dialog opens with everything disabled.
+            // Level, measure and operator are restored before the type so the type handler finds
+            // them set and does not replace them with defaults. qualifytypeIndex starts at 0, so a
+            // new dialog opens with everything disabled.
             this.QualifyLevel.SelectedIndex = this.qualifylevelIndex;
             this.Measures.SelectedIndex = this.measureIndex;
-            this.QualityType.SelectedIndex = this.qualifytypeIndex;
             this.QualifyOperator.SelectedIndex = this.qualifyoperatorIndex;
+            this.QualityType.SelectedIndex = this.qualifytypeIndex;
 
         }
 
@@ -235,9 +235,9 @@ namespace MagicCells
             {
                 if (this.qualifyType == "Filter")
                 {
-                    // Defaults are the first measure and the last row level; with no rows Count-1
-                    // is -1 and nothing is selected.
-                    if (this.Measures.SelectedIndex == -1)
+                    // Defaults are the first measure and the last row level; with no measures or
+                    // no rows (Count-1 is -1) nothing is selected.
+                    if (this.Measures.SelectedIndex == -1 && this.Measures.Items.Count > 0)
                     {
                         this.Measures.SelectedIndex = 0;
                     }
@@ -276,7 +276,7 @@ namespace MagicCells
                     this.Value.Left = 12;
 
                     this.QualifyOperator.Visible = false;
-                    if (this.Measures.SelectedIndex == -1)
+                    if (this.Measures.SelectedIndex == -1 && this.Measures.Items.Count > 0)
                     {
                         this.Measures.SelectedIndex = 0;
                     }
@@ -331,8 +331,9 @@ namespace MagicCells
         }
 
         /// <summary>
-        /// Copies only the state fields, not the controls; the level and measure objects are shared
-        /// with the source.
+        /// Copies the state fields, and as ReadXml the value box and the subtotals checkbox; the
+        /// combos are reselected from the indices in Load. The level and measure objects are
+        /// shared with the source.
         /// </summary>
         public void Copy(QualifyDlg from)
         {
@@ -346,6 +347,8 @@ namespace MagicCells
             this.qualifytypeIndex = from.qualifytypeIndex;
             this.qualifyType = from.qualifyType;
             this.qualifySubtotals = from.qualifySubtotals;
+            this.Value.Text = this.qualifyValue;
+            this.checkBoxSubtotals.Checked = this.qualifySubtotals;
         }
 
         /// <summary>
