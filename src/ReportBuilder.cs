@@ -103,15 +103,15 @@ namespace MagicCells
 			// treeCube is filled before any report is read.
 			comboCubes.DataSource=cubelist;	
 
-			// load the templates combo
-			LoadTemplates();
-			// The property controls must exist before ReadReport, and before any selection reaches
-			// ShowProperties, which uses them without null checks.
+			// The property controls must exist before the templates combo, ReadReport and any
+			// selection reach ShowProperties, which uses them without null checks.
 			LoadCommonProperties();
 			LoadFilterProperties();
 			LoadRowHierarchyProperties();
 			LoadRowProperties();
 			LoadMeasureProperties();
+			// load the templates combo
+			LoadTemplates();
 			if (loadReport.Length>0)
 			{
 				ReadReport(loadReport,loadCustom);
@@ -136,6 +136,7 @@ namespace MagicCells
 
 		private void LoadTemplates()
 		{
+			XmlReader reader=null;
 			try
 			{
 				comboTemplate.Items.Clear();
@@ -156,7 +157,7 @@ namespace MagicCells
 				// report elements. Their children come in this order: an optional empty custom
 				// element, then name, then cube. ReadElementString throws on any other order, and
 				// the catch shows the message.
-				XmlReader reader = XmlReader.Create(filename,readersettings);
+				reader = XmlReader.Create(filename,readersettings);
 				// we read the reportclusters
 				if (reader.ReadToFollowing("reportcluster"))
 				{
@@ -215,6 +216,10 @@ namespace MagicCells
 			}
 			catch(Exception exp)
 			{
+				if (reader!=null)
+				{
+					reader.Close();
+				}
 				System.Windows.Forms.MessageBox.Show(exp.Message,"MagicCells: LoadTemplates");
 			}
 		}
@@ -308,7 +313,7 @@ namespace MagicCells
 		private void treeFilters_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
 		{
 			TreeNode newNode = (TreeNode)e.Data.GetData("System.Windows.Forms.TreeNode");		
-			if (newNode.ImageIndex==2 || newNode.TreeView.Equals(treeFilters))
+			if (newNode==null || newNode.ImageIndex==2 || newNode.TreeView.Equals(treeFilters))
 			{
 				return;
 			}
@@ -320,7 +325,7 @@ namespace MagicCells
 			// The cube tree accepts anything dragged from the other trees, but nothing from
 			// itself.
 			TreeNode newNode = (TreeNode)e.Data.GetData("System.Windows.Forms.TreeNode");
-			if (newNode.TreeView.Equals(treeCube))
+			if (newNode==null || newNode.TreeView.Equals(treeCube))
 			{
 				return;
 			}
@@ -577,7 +582,7 @@ namespace MagicCells
 		private void treeRows_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
 		{
 			TreeNode newNode = (TreeNode)e.Data.GetData("System.Windows.Forms.TreeNode");		
-			if (newNode.ImageIndex==2 || newNode.TreeView.Equals(treeRows))
+			if (newNode==null || newNode.ImageIndex==2 || newNode.TreeView.Equals(treeRows))
 			{
 				return;
 			}
@@ -751,7 +756,7 @@ namespace MagicCells
 		private void treeMeasures_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
 		{
 			TreeNode newNode = (TreeNode)e.Data.GetData("System.Windows.Forms.TreeNode");		
-			if (newNode.ImageIndex!=2 || newNode.TreeView.Equals(treeMeasures))
+			if (newNode==null || newNode.ImageIndex!=2 || newNode.TreeView.Equals(treeMeasures))
 			{
 				return;
 			}
@@ -1052,6 +1057,7 @@ namespace MagicCells
 
                             currentProperty=(RowProperty)RowProperties.GetByIndex(index3);  
                             currentProperty.nextto=false;
+                            this.currentRowProperty=currentProperty;
                             this.comboRowNextto.SelectedIndex=(currentProperty.nextto?1:0);
                         }
                         else // not defined but first time shown
@@ -1060,6 +1066,7 @@ namespace MagicCells
                             currentProperty.level=currentLevel;
                             currentProperty.nextto=false; // use of property
                             this.RowProperties.Add(currentLevel.UniqueName,currentProperty);                        
+                            this.currentRowProperty=currentProperty;
                             this.comboRowNextto.SelectedIndex=(currentProperty.nextto?1:0);
                         }
                     }
@@ -1266,8 +1273,10 @@ namespace MagicCells
 
                     // Levels at or below the drilldown level can't be set side by side. With
                     // Year(0), Quarter(1), Month(2) and drilldown Quarter, only Year keeps the
-                    // combo enabled.
-                    if (currentItem.LevelNumber>=h.Levels[currentRowHierarchyProperty.drilldown].LevelNumber)
+                    // combo enabled. A hierarchy not shown yet has the deepest level as drilldown.
+                    RowHierarchyProperty hierarchyProperty=(RowHierarchyProperty)this.RowHierarchyProperties[h.UniqueName];
+                    string drilldown=(hierarchyProperty!=null?hierarchyProperty.drilldown:h.Levels[h.Levels.Count-1].Name);
+                    if (currentItem.LevelNumber>=h.Levels[drilldown].LevelNumber)
                     {
                         this.comboRowNextto.Enabled=false;
                     }
@@ -1308,6 +1317,13 @@ namespace MagicCells
                     comboRowDrilldown.Show();
                     labelText.Text = currentItem_.Caption;
                     RowHierarchyProperty currentProperty;
+                    // Items are rebuilt for every hierarchy shown, since another one may have
+                    // filled the list since.
+                    this.comboRowDrilldown.Items.Clear();
+                    foreach (Level l in currentItem_.Levels)
+                    {
+                        this.comboRowDrilldown.Items.Add(l.Name);
+                    }
                     if (this.RowHierarchyProperties.ContainsKey(currentItem_.UniqueName))
                     {
                         int index = (int)this.RowHierarchyProperties.IndexOfKey(currentItem_.UniqueName);
@@ -1320,16 +1336,6 @@ namespace MagicCells
                     }
                     else // not defined but first time shown
                     {
-                        // Items are rebuilt only for a hierarchy seen for the first time. The
-                        // branch above selects the stored drilldown name in whatever list the
-                        // combo still holds.
-                        this.comboRowDrilldown.Items.Clear();
-                        foreach (Level l in currentItem_.Levels)
-                        {
-                            this.comboRowDrilldown.Items.Add(l.Name);
-                        }
-
-
                         currentProperty = new RowHierarchyProperty();
                         currentProperty.hierarchy = currentItem_;
                         // The default drilldown is the deepest level. For levels Year, Quarter and
@@ -1473,10 +1479,12 @@ namespace MagicCells
 		}
 		/// <summary>
 		/// Each DropToTreeCube call must take the passed node, or the hierarchy under it, out of
-		/// its source tree. The while loops end only because every call lowers Nodes.Count.
+		/// its source tree. The while loops end only because every call lowers Nodes.Count. The
+		/// property controls are hidden first, as the entries they show are cleared after this.
 		/// </summary>
 		public void ClearSelections()
 		{
+			ShowProperties(PropertiesPane.None,null);
 			while (this.treeFilters.Nodes.Count>0)
 			{
 				this.DropToTreeCube(this.treeFilters.Nodes[0]);
@@ -1671,8 +1679,8 @@ namespace MagicCells
 			}	
 			// with datatable results
 			comboTemplate.SelectedIndex=0;
-			// The index reset above clears the trees only if the index actually changes. If the
-			// prompt was already selected, the report is read on top of the current selections.
+			// The index reset above clears the trees only if the index actually changes; ReadReport
+			// clears them and the property lists itself, so the prompt already selected keeps none.
 			ReadReport(open.report,true);
 		}
 
@@ -1858,7 +1866,7 @@ namespace MagicCells
 		private void treeCols_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
 		{
 			TreeNode newNode = (TreeNode)e.Data.GetData("System.Windows.Forms.TreeNode");		
-			if (newNode.ImageIndex==2 || newNode.TreeView.Equals(treeCols))
+			if (newNode==null || newNode.ImageIndex==2 || newNode.TreeView.Equals(treeCols))
 			{
 				return;
 			}

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
+using Microsoft.AnalysisServices.AdomdClient;
 using Xunit;
 
 namespace MagicCells.Tests
@@ -187,6 +188,54 @@ namespace MagicCells.Tests
             XmlDocument custom = Load("Reports", "Custom", own + ".xml");
             Assert.Equal(new[] { "[Measures].[Sales Amount]", "[Measures].[Quantity]" }, Fields(custom, "data"));
             Assert.NotNull(Load("Reports.xml").SelectSingleNode("content/reportcluster/report[name='" + own + "']/custom"));
+        }
+
+        /// <summary>
+        /// The properties panel: a row level shown before its hierarchy, a level set side by side
+        /// that stays so when the drilldown changes, a hierarchy shown again after another one
+        /// filled the drilldown list, and the template prompt that clears the layout.
+        /// </summary>
+        [Fact]
+        public void Properties_RowLevelsDrilldownsAndThePrompt()
+        {
+            string name = Unique("Sjabloon");
+            Host.Run(delegate
+            {
+                Directory.CreateDirectory(Path.Combine(Host.Folder, "Reports"));
+                File.WriteAllText(Path.Combine(Host.Folder, "Reports", name + ".xml"), Reports.Xml(Reports.Product, "Category"));
+                Host.Pane.WriteReport("Sales", "Tests", name, false);
+            });
+            Host.Answer(delegate { Host.Call(Host.Pane, "buttonReportBuilder_Click", null, EventArgs.Empty); },
+                delegate (Form f)
+                {
+                    ReportBuilder b = (ReportBuilder)f;
+                    ComboBox nextto = Get<ComboBox>(b, "comboRowNextto"), mustfill = Get<ComboBox>(b, "comboFilterMustFill");
+                    Get<CheckBox>(b, "checkProperties").Checked = true;
+                    Drop(b, "treeRows", CubeNode(b, "Date", "Calendar"));
+                    TreeNode year = b.treeRows.Nodes[0].FirstNode.Nodes[1];
+                    b.treeRows.SelectedNode = year;
+                    Assert.True(nextto.Enabled);
+                    nextto.SelectedIndex = 1;
+                    b.treeRows.SelectedNode = year.Parent;
+                    b.comboRowDrilldown.SelectedItem = "Quarter";
+                    Assert.True(((RowProperty)b.RowProperties[((Level)year.Tag).UniqueName]).nextto);
+
+                    Drop(b, "treeCube", b.treeRows.Nodes[0]);
+                    Drop(b, "treeRows", CubeNode(b, "Product", "Categories"));
+                    b.treeRows.SelectedNode = b.treeRows.Nodes[0].FirstNode;
+                    Drop(b, "treeCube", b.treeRows.Nodes[0]);
+                    Drop(b, "treeRows", CubeNode(b, "Date", "Calendar"));
+                    b.treeRows.SelectedNode = b.treeRows.Nodes[0].FirstNode;
+                    Assert.Equal("Quarter", b.comboRowDrilldown.SelectedItem);
+
+                    Drop(b, "treeFilters", CubeNode(b, "Customer"));
+                    b.treeFilters.SelectedNode = b.treeFilters.Nodes[0];
+                    Assert.True(mustfill.Visible);
+                    Get<ComboBox>(b, "comboTemplate").SelectedItem = name;
+                    Get<ComboBox>(b, "comboTemplate").SelectedIndex = 0;
+                    Assert.False(mustfill.Visible);
+                    Get<Button>(b, "buttonClose").PerformClick();
+                });
         }
 
         /// <summary>Save as without a measure, then without a report name: the messages, the dialog stays, nothing is written.</summary>
