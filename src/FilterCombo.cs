@@ -114,8 +114,7 @@ namespace MagicCells
 
             try
             {
-                // A failure to open is swallowed here; ExecuteCellSet below then raises its own
-                // error, which comboAfterExpand shows in a message box.
+                // A failure to open is passed on, and comboAfterExpand shows it in a message box.
                 if (connection.State != System.Data.ConnectionState.Open)
                 {
                     connection.Open();
@@ -123,6 +122,7 @@ namespace MagicCells
             }
             catch(Exception)
             {
+                throw;
             }
             AdomdCommand command = new AdomdCommand(sql, connection);
             CellSet cellset = command.ExecuteCellSet();

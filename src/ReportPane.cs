@@ -77,8 +77,9 @@ namespace MagicCells
 
                 msas.ConnectionString = conn;
                 // Open failures are only traced, so the pane still loads without a reachable
-                // server.
+                // server. Nothing else uses this connection, so it is closed again.
                 msas.Open();
+                msas.Close();
             }
             catch (Exception exc)
             {
@@ -145,8 +146,9 @@ namespace MagicCells
                 ReReadSettings();
             }
 
-            // Builds the category panels from reports.xml in the report folder.
-            ReadSettings();
+            // Builds the category panels from reports.xml in the report folder, in place of any
+            // the fallback above built.
+            ReReadSettings();
 		
             
         }
@@ -172,6 +174,7 @@ namespace MagicCells
         /// </summary>
         private bool ReadSettings()
         {
+            FileStream stream = null;
             try
             {
                 readerSettings = new XmlReaderSettings();
@@ -187,7 +190,7 @@ namespace MagicCells
                 // ReadWrite sharing lets this open succeed while another handle has the file open
                 // for reading or writing. reader.Close also closes this stream because CloseInput
                 // is set.
-                FileStream stream = File.Open(settings.location + @"\Reports.xml", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                stream = File.Open(settings.location + @"\Reports.xml", FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 XmlReader reader = XmlReader.Create(stream, readerSettings);
 
                 reader.ReadStartElement("content");
@@ -311,6 +314,8 @@ namespace MagicCells
             }
             catch (Exception exc)
             {
+                if (stream != null)
+                    stream.Close();
                 MessageBox.Show(exc.Message, "MagicCells: Errormessage");
                 return false;
             }

@@ -81,6 +81,12 @@ namespace Microsoft.AnalysisServices.AdomdClient
             }
             SessionSets = new Dictionary<string, List<Node>>(StringComparer.OrdinalIgnoreCase);
         }
+
+        /// <summary>Ends the session: the connection is closed until it is opened again.</summary>
+        public void Close()
+        {
+            cubes = null;
+        }
     }
 
     public class AdomdCommand
