@@ -10,7 +10,7 @@ using Xunit;
 namespace MagicCells.Tests
 {
     /// <summary>
-    /// Jobs 3 and 4: the Report Architect, opened from the task pane, designs a report from the
+    /// The Report Architect, opened from the task pane, designs a report from the
     /// cube and saves it, and edits an existing one (link menu, template list, Open dialog).
     /// </summary>
     public class ArchitectTests
@@ -95,7 +95,7 @@ namespace MagicCells.Tests
         }
 
         [Fact]
-        public void Job3_DesignFromCubeAndSave()
+        public void DesignFromCubeAndSave()
         {
             string name = Unique("Omzet per kwartaal"), category = Unique("Verkoop");
             Design(category, name);
@@ -116,7 +116,7 @@ namespace MagicCells.Tests
         }
 
         [Fact]
-        public void Job4_ArchitectOnExistingReport()
+        public void ArchitectOnExistingReport()
         {
             string category = Unique("Verkoop"), name = Unique("Kwartaal"), copy = Unique("Kopie"), own = Unique("Eigen");
             string ownCategory = ThisAddIn.str("Eigen Rapporten");
@@ -207,7 +207,7 @@ namespace MagicCells.Tests
 
         /// <summary>A later row field saved with an empty drilldown gets its own last level, not the earlier field's.</summary>
         [Fact]
-        public void Job4_LaterRowFieldWithoutDrilldown_KeepsItsOwnLevels()
+        public void Resave_LaterRowFieldWithoutDrilldown_KeepsItsOwnLevels()
         {
             string xml = Reports.Xml(Reports.Date, "Quarter").Replace("</field></row>",
                 "</field><field><caption>P</caption><cubefield>" + Reports.Product + "</cubefield><drilldown /></field></row>");
@@ -216,7 +216,7 @@ namespace MagicCells.Tests
 
         /// <summary>The column hierarchy's side-by-side level is read and saved again.</summary>
         [Fact]
-        public void Job4_ColumnNextToLevel_IsKept()
+        public void Resave_ColumnNextToLevel_IsKept()
         {
             string xml = Reports.Xml(Reports.Date, "Year", Reports.Quantity, Reports.Product)
                 .Replace("<drilldown /></field></column>", "<nexttocol>[Category]</nexttocol><drilldown /></field></column>");
