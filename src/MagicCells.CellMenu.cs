@@ -44,7 +44,7 @@ namespace MagicCells
 			if (node == null || node.Nodes.Count > 0)
 				return false;
 			MagicNodeData tag = (MagicNodeData)node.Tag;
-			MagicRow rowstag = (MagicRow)magicRows[tag.magicRowNr];
+			MagicRow rowstag = magicRows[tag.magicRowNr];
 			if (tag.memberDimension.LevelDepth >= rowstag.hierarchy.Levels.Count - 1)
 				return false;
 

@@ -58,7 +58,7 @@ namespace MagicCells
 			catch { } //No clipboard error
 
 			// Copying with a destination puts the source block's cells straight into clone.range.
-			range.Copy(((Range)clone.range));
+			range.Copy(clone.range);
 
 			// Selecting the clone's first cell leaves the cursor on the new block.
 			Range rng = (Range)clone.range[1, Type.Missing];
@@ -117,8 +117,8 @@ namespace MagicCells
 
 			clone.outlinelevel = outlinelevel;
 
-			foreach (MagicMeasure mr in magicMeasures)
-				clone.magicMeasures.Add(mr);
+			foreach (MagicMeasure mm in magicMeasures)
+				clone.magicMeasures.Add(mm);
 
 			foreach (MagicMeasure mm in magicMeasuresUsed)
 				clone.magicMeasuresUsed.Add(mm);
@@ -208,8 +208,8 @@ namespace MagicCells
 					clone.measureFormats.Add(st);
 			}
 			clone.drillrange = drillrange;
-			foreach (rowformat ro in rowoutlines)
-				clone.rowoutlines.Add(ro);
+			foreach (rowformat rof in rowoutlines)
+				clone.rowoutlines.Add(rof);
 
 			clone.range_rowformats = range_rowformats;
 			clone.range_rowdetails = range_rowdetails;
@@ -255,8 +255,8 @@ namespace MagicCells
 			if (node.Nodes.Count > 0)
 			{
 				cl_col++;
-				for (int I = 0; I < node.Nodes.Count; I++)
-					node.Nodes[I] = CloneTreeNode(node.Nodes[I]);
+				for (int i = 0; i < node.Nodes.Count; i++)
+					node.Nodes[i] = CloneTreeNode(node.Nodes[i]);
 				cl_col--;
 			}
 
@@ -368,8 +368,8 @@ namespace MagicCells
 				writer.WriteEndElement(); // MagicMeasures
 
 				writer.WriteStartElement("MagicMeasuresUsed");
-				foreach (MagicMeasure mr in magicMeasuresUsed)
-					mr.WriteXml(writer, null);
+				foreach (MagicMeasure mm in magicMeasuresUsed)
+					mm.WriteXml(writer, null);
 				writer.WriteEndElement(); // MagicMeasuresUsed
 
 

@@ -20,7 +20,7 @@ namespace MagicCells
         /// advancing the shared row and col cursors; vanafrow is the row of the parent and -1 means
         /// no outline group is recorded.
         /// </summary>
-        void DisplayMagicTreeNodesIV(TreeNode node, int vanafrow, int beginCol)
+        void DisplayMagicTreeNodes(TreeNode node, int vanafrow, int beginCol)
         {
             MagicNodeData tag = (MagicNodeData)node.Tag;
 
@@ -30,7 +30,7 @@ namespace MagicCells
             {
                 foreach (TreeNode cnode in node.Nodes)
                 {
-                    DisplayMagicTreeNodesIV(cnode, row, beginCol);
+                    DisplayMagicTreeNodes(cnode, row, beginCol);
                 }
                 return;
             }
@@ -190,7 +190,7 @@ namespace MagicCells
 
                 foreach (TreeNode cnode in node.Nodes)
                 {
-                    DisplayMagicTreeNodesIV(cnode, row, beginCol);
+                    DisplayMagicTreeNodes(cnode, row, beginCol);
                 }
 
                 if (!magicRows[tag.magicRowNr].hide)
@@ -377,7 +377,7 @@ namespace MagicCells
 
                 MagicNodeData tag = (MagicNodeData)node.Tag;
 
-                MagicRow rowstag = (MagicRow)magicRows[tag.magicRowNr];
+                MagicRow rowstag = magicRows[tag.magicRowNr];
                 // Only a leaf member that is not on the hierarchy's deepest level can be drilled
                 // one level down.
                 if (node.Nodes.Count == 0)
@@ -392,7 +392,7 @@ namespace MagicCells
                         busy = true;
                         if (Execute(query))
                         {
-                            ShowCellSetVI(node, drilldownlevel, r_index, c_index);
+                            ShowCellSet(node, drilldownlevel, r_index, c_index);
 
                             // Remember this query for refresh action
                             drillNodes.Add(node);
@@ -449,7 +449,7 @@ namespace MagicCells
 
                 MagicNodeData tag = (MagicNodeData)node.Tag;
 
-                MagicRow rowstag = (MagicRow)magicRows[tag.magicRowNr];
+                MagicRow rowstag = magicRows[tag.magicRowNr];
                 if (node.Nodes.Count == 0)
                     if (tag.memberDimension.LevelDepth < rowstag.hierarchy.Levels.Count - 1)
                     {
@@ -460,7 +460,7 @@ namespace MagicCells
                             // query runs per click.
                             if (level_done) break;
 
-                            if (level.UniqueName == (string)Ctrl.Tag)
+                            if (level.UniqueName == Ctrl.Tag)
                             {
                                 level_done = true;
                                 Globals.ThisAddIn.waitDlg.Show(Globals.ThisAddIn.Application.Hwnd, ThisAddIn.str("Drilling report.\nPlease wait ..."));
@@ -471,7 +471,7 @@ namespace MagicCells
                                 busy = true;
                                 if (Execute(query))
                                 {
-                                    ShowCellSetVI(node, level.LevelNumber, r_index, c_index);
+                                    ShowCellSet(node, level.LevelNumber, r_index, c_index);
 
                                     // Remember this query for refresh action
                                     drillNodes.Add(node);
@@ -557,7 +557,7 @@ namespace MagicCells
                     if (newdq != null)
                         if (Execute(newdq.query))
                         {
-                            ShowCellSetVI(newdq.node, newdq.levelnr,
+                            ShowCellSet(newdq.node, newdq.levelnr,
                                 newdq.r_index, newdq.c_index);
                             dq.range = drillrange;
                         }
@@ -667,7 +667,7 @@ namespace MagicCells
                                 // Level ranges are built lazily on first use and stay valid until
                                 // levelrange is reset.
                                 if (levelrange == false)
-                                    ActivateLevelRangeII();
+                                    ActivateLevelRange();
 
                                 LevelRangeInfo lri = levelranges[std_row];
                                 if (lri != null)
@@ -758,7 +758,7 @@ namespace MagicCells
         /// Builds one LevelRangeInfo per row hierarchy listing the sheet rows of that level's
         /// parent members; levelrange is set only if not canceled.
         /// </summary>
-        void ActivateLevelRangeII()
+        void ActivateLevelRange()
         {
             Globals.ThisAddIn.waitDlg.Show(Globals.ThisAddIn.Application.Hwnd, ThisAddIn.str("Voorbereiding Conditioneel formatteren.\nEven geduld ..."));
 
@@ -851,8 +851,8 @@ namespace MagicCells
                     first_col = qualifyLevel.nr;
                 else
                 {
-                    int ccc = this.treenodes.GetLength(1);
-                    for (int col = 0; col < ccc; col++)
+                    int colCount = this.treenodes.GetLength(1);
+                    for (int col = 0; col < colCount; col++)
                     {
                         if (this.treenodes[r_index, col] != null)
                         {

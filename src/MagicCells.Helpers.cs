@@ -200,7 +200,7 @@ namespace MagicCells
         /// </summary>
         private static void FmtRange(string fmt, ref int r1, ref int c1)
         {
-            int firstdigit = 0;
+            int lastletter = 0;
             int c = 0;
             int r = 0;
 
@@ -209,17 +209,17 @@ namespace MagicCells
             {
                 if ((fmt[i] < 'A') || (fmt[i] > 'Z'))
                 {
-                    firstdigit = i - 1;
+                    lastletter = i - 1;
                     break;
                 }
             }
             int l;
-            for (int i = firstdigit; i >= 0; i--)
+            for (int i = lastletter; i >= 0; i--)
             {
                 l = (int)fmt[i] - 65 + 1;
-                c = c + l * (int)Math.Pow(26, firstdigit - i);
+                c = c + l * (int)Math.Pow(26, lastletter - i);
             }
-            r = int.Parse(fmt.Substring(firstdigit + 1));
+            r = int.Parse(fmt.Substring(lastletter + 1));
             c1 = c;
             r1 = r;
         }
@@ -431,7 +431,6 @@ namespace MagicCells
 
         private void ShowCellSetFlat()
         {
-            TreeNode treenode = new TreeNode();
             maxLevel = 0;
 
             Axis XL = cellset.Axes["Axis0"];

@@ -124,18 +124,18 @@ namespace MagicCells
 				}
 
 
-				XPathNavigator navSessionMemberQueryLastRow = nav.SelectSingleNode("SessionQuery[@ID = \"LastRowSession\"]");
-				if(navSessionMemberQueryLastRow != null)
+				XPathNavigator navLastRowSession = nav.SelectSingleNode("SessionQuery[@ID = \"LastRowSession\"]");
+				if(navLastRowSession != null)
 				{
 					lastRowSession = new SessionQuery();
-					lastRowSession.ReadXml(navSessionMemberQueryLastRow);
+					lastRowSession.ReadXml(navLastRowSession);
 				}
 
-				XPathNavigator navSessionMemberQueryLastCol = nav.SelectSingleNode("SessionQuery[@ID = \"LastColSession\"]");
-				if(navSessionMemberQueryLastCol != null)
+				XPathNavigator navLastColSession = nav.SelectSingleNode("SessionQuery[@ID = \"LastColSession\"]");
+				if(navLastColSession != null)
 				{
 					lastColSession = new SessionQuery();
-					lastColSession.ReadXml(navSessionMemberQueryLastCol);
+					lastColSession.ReadXml(navLastColSession);
 				}
 
 

@@ -25,7 +25,7 @@ namespace MagicCells
         /// inserted under row drill_r_index of the existing report and merged into the stored
         /// title, tree and node tables.
         /// </summary>
-        void ShowCellSetVI(TreeNode drillNode, int drilllevelnr, int drill_r_index, int drill_c_index)
+        void ShowCellSet(TreeNode drillNode, int drilllevelnr, int drill_r_index, int drill_c_index)
         {
             try
             {
@@ -58,7 +58,7 @@ namespace MagicCells
 
                 int prev_caption_levelnr = -1;
                 TreeNode tvParent = new TreeNode();
-                TreeNode tvChild = new TreeNode();
+                TreeNode startNode = new TreeNode();
                 if (drillNode != null)
                 {
                     tvParent = drillNode;
@@ -67,9 +67,9 @@ namespace MagicCells
                 // A full rebuild starts from a fresh empty root; a drill reuses the drilled node
                 // as the parent so new members attach under it in the existing tree.
                 if (drillNode == null) rootNode = tvParent;
-                tvChild = tvParent;
+                startNode = tvParent;
                 int pos;
-                int pos_row_paren;
+                int pos_row_base;
                 int measurenr = 0;
                 int magicrownr = -1;
                 int measurecol = -1;
@@ -150,8 +150,7 @@ namespace MagicCells
                         }
                     }
 
-                    MagicRow magiccol = magicCols[0];
-                    infoValues[0, 0] = magiccol.hierarchy.Caption;
+                    infoValues[0, 0] = magicCols[0].hierarchy.Caption;
                 }
                 else
                 {
@@ -302,10 +301,10 @@ namespace MagicCells
                             // Cells are ordered column position first, then row, then measure.
                             // With 3 columns and 5 rows, row 1 column 2 measure 1 is index 1*3 + 2
                             // + 1*5*3 = 20.
-                            pos_row_paren = rw * axcol.Positions.Count;
+                            pos_row_base = rw * axcol.Positions.Count;
                             for (int ac = 0; ac < axcol.Positions.Count; ac++)
                             {
-                                pos = pos_row_paren + ac;
+                                pos = pos_row_base + ac;
                                 for (int ms = 0; ms < axms.Positions.Count; ms++)
                                 {
                                     Cell cell = cellset.Cells[pos];
@@ -410,19 +409,19 @@ namespace MagicCells
                 row2 = row1 + iTotals - 1;
                 if (drillNode != null)
                 {
-                    int nn = 0;
+                    int prev_lastrow = 0;
                     int startcol = c + savevisibleMagicRowCount;
                     if (prev_range != null)
                     {
-                        // nn is the last worksheet row of the report before this drill. The
+                        // prev_lastrow is the last worksheet row of the report before this drill. The
                         // drilled block extends it by iTotals rows.
-                        nn = ((Range)prev_range.Cells[prev_range.Count, Type.Missing]).Row;
+                        prev_lastrow = ((Range)prev_range.Cells[prev_range.Count, Type.Missing]).Row;
                     }
                     // A drill into a new deeper level first pushes the existing measure columns
                     // right to open one empty column per new level.
                     if (drilllevelnr + 1 > savevisibleMagicRowCount)
                     {
-                        range = SetRange(row1, startcol, nn, startcol + (drilllevelnr - savevisibleMagicRowCount));
+                        range = SetRange(row1, startcol, prev_lastrow, startcol + (drilllevelnr - savevisibleMagicRowCount));
                         range.Insert(XlInsertShiftDirection.xlShiftToRight, Type.Missing);
                     }
                     range = SetRange(row1 + drill_r_index + 1, col1, row2 + drill_r_index + 1, col2);
@@ -430,8 +429,8 @@ namespace MagicCells
                     // the report also moves down and stays aligned.
                     range.EntireRow.Insert(XlInsertShiftDirection.xlShiftDown, Type.Missing);
                     drillrange = SetRange(row1 + drill_r_index + 1, col1, row2 + drill_r_index + 1, col2);
-                    prev_range = SetRange(r, col1, nn + iTotals, col2);
-                    range = SetRange(r, col1, nn + iTotals, col2);
+                    prev_range = SetRange(r, col1, prev_lastrow + iTotals, col2);
+                    range = SetRange(r, col1, prev_lastrow + iTotals, col2);
                 }
                 else
                 {
@@ -590,7 +589,7 @@ namespace MagicCells
                 {
                     // rUp, cLeft and cRight define the data block that the row-relative style
                     // ranges set during display are added to.
-                    rUp = r + 2;;
+                    rUp = r + 2;
                 }else
                 {
                     rUp = r + 1;
@@ -670,12 +669,12 @@ namespace MagicCells
                 if (styleDetail != null) styleDetail.InitApply(sheet);
 
                 done_format_interrupted = false;
-                // DisplayMagicTreeNodesIV fills values, treenodes, rowoutlines and the style spans
+                // DisplayMagicTreeNodes fills values, treenodes, rowoutlines and the style spans
                 // while walking the tree; these are sized from iTotals, so they must be created
                 // after the member loop.
                 treenodes = new TreeNode[iTotals, visibleMagicRowCount];
                 nexttovalues = new object[visibleMagicRowCount];
-                DisplayMagicTreeNodesIV(tvChild, 0, visibleMagicRowCount);
+                DisplayMagicTreeNodes(startNode, 0, visibleMagicRowCount);
                 // A total-style span still open after the walk ends at the last written row and is
                 // applied here.
                 if (va != -1)

@@ -718,22 +718,22 @@ namespace MagicCells
 				// Drill queries are kept when the handler is invoked with a null sender, so
 				// programmatic re-runs retain earlier drill state.
 				if (sender != null) drillQueries.Clear();
-				string rowToMembers       = "";
-				SessionQuery prevRowSession = null;
+				string colToMembers       = "";
+				SessionQuery prevColSession = null;
 				foreach (MagicRow col in this.magicCols)
 				{
 					if (col.type == MagicCells.MagicRowType.Other)
 					{
-						SessionQuery tmp  = AddSessionQuerySet(col, prevRowSession);
+						SessionQuery tmp  = AddSessionQuerySet(col, prevColSession);
 						queries.Add(tmp.createQuery);
-						prevRowSession    = tmp;
-						if (rowToMembers.Length > 0) rowToMembers += ", \n";
-						rowToMembers += tmp.magicRow.level.UniqueName;
+						prevColSession    = tmp;
+						if (colToMembers.Length > 0) colToMembers += ", \n";
+						colToMembers += tmp.magicRow.level.UniqueName;
 					}
 				}
 
-				string colToMembers       = "";
-				SessionQuery prevColSession     = null;                  
+				string rowToMembers       = "";
+				SessionQuery prevRowSession     = null;                  
 				this.outlineLevels        = 0;
 				magicRowsUsed.Clear();
 				foreach (MagicRow row in this.magicRows)
@@ -742,11 +742,11 @@ namespace MagicCells
 					magicRowsUsed.Add(r);
 					if (r.type == MagicCells.MagicRowType.Other)
 					{
-						SessionQuery tmp  = AddSessionQuerySet(r, prevColSession);
+						SessionQuery tmp  = AddSessionQuerySet(r, prevRowSession);
 						queries.Add(tmp.createQuery);
-						prevColSession    = tmp;
-						if (colToMembers.Length > 0) colToMembers += ", \n";
-						colToMembers     += tmp.magicRow.level.UniqueName;
+						prevRowSession    = tmp;
+						if (rowToMembers.Length > 0) rowToMembers += ", \n";
+						rowToMembers     += tmp.magicRow.level.UniqueName;
 					}
 					if (r.outline) this.outlineLevels++;
 
@@ -776,9 +776,9 @@ namespace MagicCells
 					busy                  = false;
 					return;
 				}
-				// The row-axis chain is passed as the first argument, which AddMdxQuery places ON
-				// COLUMNS, and the column chain as the second, which it places ON ROWS.
-				queries.Add(this.AddMdxQuery(prevColSession, prevRowSession));
+				// The row chain goes ON ROWS and the column chain ON COLUMNS; without columns
+				// AddMdxQuery places the row chain ON COLUMNS.
+				queries.Add(this.AddMdxQuery(prevRowSession, prevColSession));
 				this.EnableFilters(false);
 				this.threadIsBusy         = true;
 				Interlocked.Increment(ref ThisAddIn.threadIsBusy);
@@ -803,7 +803,7 @@ namespace MagicCells
 				// the counter during the run.
 				if (canceled == 0) 
 				{
-					ShowCellSetVI(null, -1, -1, -1);
+					ShowCellSet(null, -1, -1, -1);
 				} 
 				else 
 				{
