@@ -209,18 +209,17 @@ namespace MagicCells
                     }else label.Show();
 
                     label.Text = "";
-                    // Despite its name this flag is true after the first caption, so a separator
-                    // goes before every caption but the first.
-                    bool firsttime = false;
+                    // A separator goes before every caption but the first.
+                    bool notfirst = false;
                     foreach (MagicMember member in results)
                     {
-                        if (firsttime)
+                        if (notfirst)
                         {
                             label.Text += ", ";
                         }
                         else
                         {
-                            firsttime = true;
+                            notfirst = true;
                         }
                         label.Text += member.Caption;
                     }
@@ -408,11 +407,9 @@ namespace MagicCells
             // 1920-wide screens give 3842. When the tree would reach past that, it opens to the
             // left of the combo instead.
             int totalscreenwidth = 0;
-            int i;
             foreach (Screen screen in Screen.AllScreens)
             {
-                i = screen.WorkingArea.Right - screen.WorkingArea.Left + 1;
-                totalscreenwidth += i;
+                totalscreenwidth += screen.WorkingArea.Right - screen.WorkingArea.Left + 1;
             }
             if ((p.X + magicTree.Width) > totalscreenwidth)
             {
@@ -522,11 +519,9 @@ namespace MagicCells
                     }
 
                     int totalscreenwidth = 0;
-                    int i;
                     foreach (Screen screen in Screen.AllScreens)
                     {
-                        i = screen.WorkingArea.Right - screen.WorkingArea.Left + 1;
-                        totalscreenwidth += i;
+                        totalscreenwidth += screen.WorkingArea.Right - screen.WorkingArea.Left + 1;
                     }
                     if ((p.X + magicTree.Width) > totalscreenwidth)
                     {

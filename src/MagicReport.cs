@@ -275,9 +275,9 @@ namespace MagicCells
             {
                 string row_hierarchy = "";
                 string row_drilldown = "";
-                // rolladen is shared by every row field, so each AddRow call gets the nexttorow
+                // nexttorow is shared by every row field, so each AddRow call gets the nexttorow
                 // values of all fields read so far.
-                StringCollection rolladen = new StringCollection();
+                StringCollection nexttorow = new StringCollection();
 
                 // lees alle velden in rij - tegelijk velden in rijboom creeren
                 thelist = rows.Select("field");
@@ -299,14 +299,14 @@ namespace MagicCells
                     XPathNodeIterator next_list = field.Select("nexttorow");
                     while (next_list.MoveNext())
                     {
-                        string nexttarow_value = next_list.Current.Value;
-                        rolladen.Add(nexttarow_value);
+                        string nexttorow_value = next_list.Current.Value;
+                        nexttorow.Add(nexttorow_value);
 
                         // Bij dimensies met nexttorow settings moeten extra properties aangemaakt worden - 
                         // otherwise: in builder.dropToRows()
                         if (builder != null)
                         {
-                            TreeNode node = builder.SearchNode(row_hierarchy, nexttarow_value);
+                            TreeNode node = builder.SearchNode(row_hierarchy, nexttorow_value);
                             if (node != null)
                             {
                                 RowProperty rowProperty = new RowProperty();
@@ -329,7 +329,7 @@ namespace MagicCells
                     //	Werkblad
                     if (sheetarea != null)
                     {
-                        sheetarea.AddRow(row_hierarchy, row_drilldown, rolladen);
+                        sheetarea.AddRow(row_hierarchy, row_drilldown, nexttorow);
                     }
                 }
 
@@ -428,7 +428,7 @@ namespace MagicCells
                 string column_hierarchy = "";
                 // Column nexttocol values are gathered but never passed on; AddColumn only takes
                 // the hierarchy name.
-                StringCollection rolladen = new StringCollection();
+                StringCollection nexttocol = new StringCollection();
 
                 // lees alle velden in kolom   
                 thelist = columns.Select("field");
@@ -447,11 +447,11 @@ namespace MagicCells
                         column_hierarchy = r.Value;
                     }
 
-                    XPathNodeIterator thelist_1 = field.Select("nexttocol");
-                    while (thelist_1.MoveNext())
+                    XPathNodeIterator next_list = field.Select("nexttocol");
+                    while (next_list.MoveNext())
                     {
-                        string nexttocol_value = thelist_1.Current.Value;
-                        rolladen.Add(nexttocol_value);
+                        string nexttocol_value = next_list.Current.Value;
+                        nexttocol.Add(nexttocol_value);
 
                         // Bij dimensies met nexttorow settings moeten extra properties aangemaakt worden - 
                         // otherwise: in builder.dropToCols()
@@ -635,10 +635,10 @@ namespace MagicCells
                             }
                         }
                     }
-                    int i2 = builder.RowHierarchyProperties.IndexOfKey(hier.UniqueName);
-                    if (i2 != -1)
+                    int hierindex = builder.RowHierarchyProperties.IndexOfKey(hier.UniqueName);
+                    if (hierindex != -1)
                     {
-                        RowHierarchyProperty rhp = (RowHierarchyProperty)builder.RowHierarchyProperties.GetByIndex(i2);
+                        RowHierarchyProperty rhp = (RowHierarchyProperty)builder.RowHierarchyProperties.GetByIndex(hierindex);
                         writer.WriteStartElement("drilldown");
                         writer.WriteElementString("level", rhp.drilldown);
                         writer.WriteEndElement();
@@ -708,10 +708,10 @@ namespace MagicCells
                     }
                     // Column drilldown comes from RowHierarchyProperties; the reader ignores
                     // drilldown under column.
-                    int i2 = builder.RowHierarchyProperties.IndexOfKey(hier.UniqueName);
-                    if (i2 != -1)
+                    int hierindex = builder.RowHierarchyProperties.IndexOfKey(hier.UniqueName);
+                    if (hierindex != -1)
                     {
-                        RowHierarchyProperty rhp = (RowHierarchyProperty)builder.RowHierarchyProperties.GetByIndex(i2);
+                        RowHierarchyProperty rhp = (RowHierarchyProperty)builder.RowHierarchyProperties.GetByIndex(hierindex);
                         writer.WriteStartElement("drilldown");
                         writer.WriteElementString("level", rhp.drilldown);
                         writer.WriteEndElement();

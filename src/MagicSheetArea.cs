@@ -119,7 +119,7 @@ namespace MagicCells {
 
         public bool Active(string name) {
             sheet = (Worksheet)Globals.ThisAddIn.Application.ActiveSheet;
-            book = (Workbook) Globals.ThisAddIn.Application.ActiveWorkbook;
+            book = Globals.ThisAddIn.Application.ActiveWorkbook;
 
             if (sheet == null || book == null) return false;
             if (name.Length >= 31) name = name.Substring(0, 31);
@@ -257,8 +257,8 @@ namespace MagicCells {
             // whichever sheet it shows.
             if (!freezeTitle) {
                 Worksheet sheet = (Worksheet)Globals.ThisAddIn.Application.ActiveSheet;
-                (((Worksheet)sheet).Application.ActiveWindow).SplitRow = 0;
-                (((Worksheet)sheet).Application.ActiveWindow).FreezePanes = false;
+                sheet.Application.ActiveWindow.SplitRow = 0;
+                sheet.Application.ActiveWindow.FreezePanes = false;
             }
         }
 
@@ -271,17 +271,17 @@ namespace MagicCells {
             // "[Dim].[Hier]" yields dimension "Dim" and hierarchy "Hier". A single part such as
             // "[Hier]" leaves the dimension empty so it is searched for.
             string[] hier_splits = cube_field.Split('.');
-            string display_folder = "";
-            if (hier_splits.Length > 0) display_folder = hier_splits[0];
+            string dimension_name = "";
+            if (hier_splits.Length > 0) dimension_name = hier_splits[0];
             string hierarchy_name = "";
             if (hier_splits.Length > 1) {
                 hierarchy_name = hier_splits[1];
             } else {
-                hierarchy_name = display_folder;
-                display_folder = "";
+                hierarchy_name = dimension_name;
+                dimension_name = "";
             }
-            display_folder = display_folder.Replace("[", "");
-            display_folder = display_folder.Replace("]", "");
+            dimension_name = dimension_name.Replace("[", "");
+            dimension_name = dimension_name.Replace("]", "");
             hierarchy_name = hierarchy_name.Replace("[", "");
             hierarchy_name = hierarchy_name.Replace("]", "");
             
@@ -300,25 +300,25 @@ namespace MagicCells {
         public void AddRow(string cube_field, string row_drilldown, System.Collections.Specialized.StringCollection nexttorow) {
             if (cube_field.Length == 0) return;
             string[] hier_splits = cube_field.Split('.');
-            string display_folder = "";
-            if (hier_splits.Length > 0) display_folder = hier_splits[0];
+            string dimension_name = "";
+            if (hier_splits.Length > 0) dimension_name = hier_splits[0];
             string hierarchy_name = "";
             if (hier_splits.Length > 1) {
                 hierarchy_name = hier_splits[1];
             }
             else { 
-                hierarchy_name = display_folder;
-                display_folder = "";
+                hierarchy_name = dimension_name;
+                dimension_name = "";
             }
-            display_folder = display_folder.Replace("[", "");
-            display_folder = display_folder.Replace("]","");
+            dimension_name = dimension_name.Replace("[", "");
+            dimension_name = dimension_name.Replace("]","");
             hierarchy_name = hierarchy_name.Replace("[", "");
             hierarchy_name = hierarchy_name.Replace("]", "");
 
             CubeDef thisCube = msas.Cubes[cube];
             Hierarchy h = null;
-            if (display_folder.Length > 0) {
-                Dimension dimension = thisCube.Dimensions[display_folder];
+            if (dimension_name.Length > 0) {
+                Dimension dimension = thisCube.Dimensions[dimension_name];
                 h = dimension.Hierarchies[hierarchy_name];
             } else {
                 // With no dimension given, the first hierarchy of that name in any dimension is
@@ -327,7 +327,7 @@ namespace MagicCells {
                 foreach (Dimension dim in thisCube.Dimensions) {
                     foreach (Hierarchy hi in dim.Hierarchies) {
                         if (hi.Name == hierarchy_name) {
-                            display_folder = dim.Name;
+                            dimension_name = dim.Name;
                             h = hi;
                             break;
                         }
@@ -350,15 +350,15 @@ namespace MagicCells {
                     // nexttorow are placed next to the row instead of below it, matched
                     // case-insensitively with brackets removed.
                     if (i == h.Levels.Count) {
-                        magicCells.AddNextToRow(display_folder, hierarchy_name, level.Name, drilldown);
+                        magicCells.AddNextToRow(dimension_name, hierarchy_name, level.Name, drilldown);
                     } else {
-                        magicCells.AddNextToRow(display_folder, hierarchy_name, level.Name, drilldown).SetOutline();
+                        magicCells.AddNextToRow(dimension_name, hierarchy_name, level.Name, drilldown).SetOutline();
                     }
                 } else {
                     if (i == h.Levels.Count) {
-                        magicCells.AddRow(display_folder, hierarchy_name, level.Name, drilldown);
+                        magicCells.AddRow(dimension_name, hierarchy_name, level.Name, drilldown);
                     } else {
-                        magicCells.AddRow(display_folder, hierarchy_name, level.Name, drilldown).SetOutline();
+                        magicCells.AddRow(dimension_name, hierarchy_name, level.Name, drilldown).SetOutline();
                     }
                 }
             }
@@ -377,21 +377,21 @@ namespace MagicCells {
         public void AddColumn(string column_cubefield) {
             if (column_cubefield.Length == 0) return;
             string[] hier_splits = column_cubefield.Split('.');
-            string display_folder = "";
-            if (hier_splits.Length > 0) display_folder = hier_splits[0];
+            string dimension_name = "";
+            if (hier_splits.Length > 0) dimension_name = hier_splits[0];
             string hierarchy_name = "";
             if (hier_splits.Length > 1) {
                 hierarchy_name = hier_splits[1];
             } else { 
-                hierarchy_name = display_folder;
-                display_folder = "";
+                hierarchy_name = dimension_name;
+                dimension_name = "";
             }
             string column_label = "";
             // A third part names the column level directly. Without it, the hierarchy's second
             // level is used, and a hierarchy with only one level adds no column.
             if (hier_splits.Length > 2) column_label = hier_splits[2];
-            display_folder = display_folder.Replace("[", "");
-            display_folder = display_folder.Replace("]","");
+            dimension_name = dimension_name.Replace("[", "");
+            dimension_name = dimension_name.Replace("]","");
             hierarchy_name = hierarchy_name.Replace("[", "");
             hierarchy_name = hierarchy_name.Replace("]", "");
             column_label = column_label.Replace("[", "");
@@ -399,14 +399,14 @@ namespace MagicCells {
 
             CubeDef thisCube = msas.Cubes[cube];
             Hierarchy h = null;
-            if (display_folder.Length > 0) {
-                Dimension dimension = thisCube.Dimensions[display_folder];
+            if (dimension_name.Length > 0) {
+                Dimension dimension = thisCube.Dimensions[dimension_name];
                 h = dimension.Hierarchies[hierarchy_name];
             } else {
                 foreach (Dimension dim in thisCube.Dimensions) {
                     foreach (Hierarchy hi in dim.Hierarchies) {
                         if (hi.Name == hierarchy_name) {
-                            display_folder = dim.Name;
+                            dimension_name = dim.Name;
                             h = hi;
                             break;
                         }
@@ -415,13 +415,13 @@ namespace MagicCells {
                 }
             }
             if (column_label.Length > 0) {
-                magicCells.AddCol(display_folder, hierarchy_name, column_label);
+                magicCells.AddCol(dimension_name, hierarchy_name, column_label);
             } else {
                 int i = 0;
                 foreach (Level level in h.Levels) {
                     i++;
                     if (i == 2) {
-                        magicCells.AddCol(display_folder, hierarchy_name, level.Name);
+                        magicCells.AddCol(dimension_name, hierarchy_name, level.Name);
                         break;
                     }
                 }
@@ -580,7 +580,7 @@ namespace MagicCells {
 
             // This matches the layout used when filters are added, 10 plus 20 per filter. For
             // example, 3 filters put the first checkbox at y = 70.
-            this.y = 10 + (int)(filters.Count*20);
+            this.y = 10 + filters.Count*20;
             SetButton();
 
             sheetNav = nav.SelectSingleNode("Freeze");
