@@ -49,14 +49,14 @@ namespace MagicCells
 			this.pane=pane;
             string server = settings.server;
             string catalog = settings.olapdb;
-            string authentication = "Pkt Privacy";
+            string protlvl = "Pkt Privacy";
             // Any server string containing "HTTP", in any case, gets protection level Connect
             // instead of packet privacy.
             if (server.ToUpper().Contains("HTTP"))
             {
-                authentication = "Connect";
+                protlvl = "Connect";
             }
-			this.connection.ConnectionString = "Provider=MSOLAP.3;Cache Authentication=False;Persist Security Info=True;User ID='';Initial Catalog="+catalog+";Data Source="+server+";Impersonation Level=Impersonate;Location=;Mode=ReadWrite;Protection Level="+authentication+";Auto Synch Period=20000;Default Isolation Mode=0;Default MDX Visual Mode=0;MDX Compatibility=0;MDX Unique Name Style=0;Non Empty Threshold=0;SQLQueryMode=Calculated;Safety Options=2;Secured Cell Value=0;SQL Compatibility=0;Compression Level=0;Real Time Olap=False;Packet Size=4096";
+			this.connection.ConnectionString = "Provider=MSOLAP.3;Cache Authentication=False;Persist Security Info=True;User ID='';Initial Catalog="+catalog+";Data Source="+server+";Impersonation Level=Impersonate;Location=;Mode=ReadWrite;Protection Level="+protlvl+";Auto Synch Period=20000;Default Isolation Mode=0;Default MDX Visual Mode=0;MDX Compatibility=0;MDX Unique Name Style=0;Non Empty Threshold=0;SQLQueryMode=Calculated;Safety Options=2;Secured Cell Value=0;SQL Compatibility=0;Compression Level=0;Real Time Olap=False;Packet Size=4096";
 			// The connection is opened before InitializeComponent so that ReportBuilder_Load can
 			// list cubes. If Open throws, the constructor fails and no form is built.
 			this.connection.Open();
@@ -71,12 +71,12 @@ namespace MagicCells
 			this.pane=pane;
             string server = settings.server;
             string catalog = settings.olapdb;
-            string authentication = "Pkt Privacy";
+            string protlvl = "Pkt Privacy";
             if (server.ToUpper().Contains("HTTP"))
             {
-                authentication = "Connect";
+                protlvl = "Connect";
             }
-			this.connection.ConnectionString = "Provider=MSOLAP.3;Cache Authentication=False;Persist Security Info=True;User ID='';Initial Catalog="+catalog+";Data Source="+server+";Impersonation Level=Impersonate;Location=;Mode=ReadWrite;Protection Level="+authentication+";Auto Synch Period=20000;Default Isolation Mode=0;Default MDX Visual Mode=0;MDX Compatibility=0;MDX Unique Name Style=0;Non Empty Threshold=0;SQLQueryMode=Calculated;Safety Options=2;Secured Cell Value=0;SQL Compatibility=0;Compression Level=0;Real Time Olap=False;Packet Size=4096";
+			this.connection.ConnectionString = "Provider=MSOLAP.3;Cache Authentication=False;Persist Security Info=True;User ID='';Initial Catalog="+catalog+";Data Source="+server+";Impersonation Level=Impersonate;Location=;Mode=ReadWrite;Protection Level="+protlvl+";Auto Synch Period=20000;Default Isolation Mode=0;Default MDX Visual Mode=0;MDX Compatibility=0;MDX Unique Name Style=0;Non Empty Threshold=0;SQLQueryMode=Calculated;Safety Options=2;Secured Cell Value=0;SQL Compatibility=0;Compression Level=0;Real Time Olap=False;Packet Size=4096";
 			this.connection.Open();
 
 
@@ -824,9 +824,9 @@ namespace MagicCells
 
 		private void Save(string category, string report, bool custom)
 		{
-			MagicReport report2=new MagicReport();
+			MagicReport magicReport=new MagicReport();
             
-			report2.SaveReport(this, category, report, custom);
+			magicReport.SaveReport(this, category, report, custom);
             
 			//and also in worksheet
 			pane.WriteReport(((ComboItemCube)comboCubes.SelectedItem).cube.Name,category,report,custom);
@@ -1053,9 +1053,9 @@ namespace MagicCells
                         RowProperty currentProperty;
                         if (RowProperties.ContainsKey(currentLevel.UniqueName))
                         {
-                            int index3=(int)RowProperties.IndexOfKey(currentLevel.UniqueName);    
+                            int index=RowProperties.IndexOfKey(currentLevel.UniqueName);    
 
-                            currentProperty=(RowProperty)RowProperties.GetByIndex(index3);  
+                            currentProperty=(RowProperty)RowProperties.GetByIndex(index);  
                             currentProperty.nextto=false;
                             this.currentRowProperty=currentProperty;
                             this.comboRowNextto.SelectedIndex=(currentProperty.nextto?1:0);
@@ -1221,7 +1221,7 @@ namespace MagicCells
 				FilterProperty currentProperty;
 				if (this.FilterProperties.ContainsKey(h.UniqueName))
 				{
-					int index=(int)this.FilterProperties.IndexOfKey(h.UniqueName);    
+					int index=this.FilterProperties.IndexOfKey(h.UniqueName);    
 
 					currentProperty=(FilterProperty)this.FilterProperties.GetByIndex(index);    
 					this.currentFilterProperty=currentProperty; // to make a remark with current values
@@ -1288,7 +1288,7 @@ namespace MagicCells
                     RowProperty currentProperty;
                     if (this.RowProperties.ContainsKey(currentItem.UniqueName))
                     {
-                        int index=(int)this.RowProperties.IndexOfKey(currentItem.UniqueName);    
+                        int index=this.RowProperties.IndexOfKey(currentItem.UniqueName);    
 
                         currentProperty=(RowProperty)this.RowProperties.GetByIndex(index);  
                         this.currentRowProperty=currentProperty; // to make a remark with current values
@@ -1311,22 +1311,22 @@ namespace MagicCells
                 }
                 if (node.ImageIndex == 4 || node.ImageIndex == 3) // hierarchy
                 {
-                    Hierarchy currentItem_ = (Hierarchy)node.Tag;
+                    Hierarchy currentItem = (Hierarchy)node.Tag;
                     labelText.Show();
                     panelProperties.Caption = ThisAddIn.str("Rij eigenschappen");
                     comboRowDrilldown.Show();
-                    labelText.Text = currentItem_.Caption;
+                    labelText.Text = currentItem.Caption;
                     RowHierarchyProperty currentProperty;
                     // Items are rebuilt for every hierarchy shown, since another one may have
                     // filled the list since.
                     this.comboRowDrilldown.Items.Clear();
-                    foreach (Level l in currentItem_.Levels)
+                    foreach (Level l in currentItem.Levels)
                     {
                         this.comboRowDrilldown.Items.Add(l.Name);
                     }
-                    if (this.RowHierarchyProperties.ContainsKey(currentItem_.UniqueName))
+                    if (this.RowHierarchyProperties.ContainsKey(currentItem.UniqueName))
                     {
-                        int index = (int)this.RowHierarchyProperties.IndexOfKey(currentItem_.UniqueName);
+                        int index = this.RowHierarchyProperties.IndexOfKey(currentItem.UniqueName);
 
                         currentRowHierarchyProperty = (RowHierarchyProperty)this.RowHierarchyProperties.GetByIndex(index);
                         this.currentRowHierarchyProperty.node = node;
@@ -1337,17 +1337,17 @@ namespace MagicCells
                     else // not defined but first time shown
                     {
                         currentProperty = new RowHierarchyProperty();
-                        currentProperty.hierarchy = currentItem_;
+                        currentProperty.hierarchy = currentItem;
                         // The default drilldown is the deepest level. For levels Year, Quarter and
                         // Month the combo holds 3 items, and Levels[2] gives Month.
-                        currentProperty.drilldown = currentItem_.Levels[this.comboRowDrilldown.Items.Count - 1].Name;
+                        currentProperty.drilldown = currentItem.Levels[this.comboRowDrilldown.Items.Count - 1].Name;
 
                         // The node and the list entry must be in place before SelectedItem is set.
                         // That fires comboRowDrilldown_SelectedIndexChanged, which looks the
                         // hierarchy up in RowHierarchyProperties and recolors from node.FirstNode.
                         this.currentRowHierarchyProperty = currentProperty; // to make a remark with current values
                         this.currentRowHierarchyProperty.node = node;
-                        this.RowHierarchyProperties.Add(currentItem_.UniqueName, currentProperty);
+                        this.RowHierarchyProperties.Add(currentItem.UniqueName, currentProperty);
                         this.comboRowDrilldown.SelectedItem = currentProperty.drilldown;
 
                     }
@@ -1364,7 +1364,7 @@ namespace MagicCells
 				MeasureProperty currentProperty;
 				if (this.MeasureProperties.ContainsKey(currentItem.UniqueName))
 				{
-					int index=(int)this.MeasureProperties.IndexOfKey(currentItem.UniqueName);    
+					int index=this.MeasureProperties.IndexOfKey(currentItem.UniqueName);    
 
 					currentProperty=(MeasureProperty)this.MeasureProperties.GetByIndex(index);  
 					this.currentMeasureProperty=currentProperty; // to make a remark with current values
@@ -1546,8 +1546,7 @@ namespace MagicCells
 			{
 				return null;
 			}
-			string fulllevelname=cube_field;
-			string[] uname_list=fulllevelname.Split('.');
+			string[] uname_list=cube_field.Split('.');
 			string level_name="";
 			if (uname_list.Length>0)
 			{
@@ -1570,16 +1569,16 @@ namespace MagicCells
 			{
 				if (node.SelectedImageIndex==2)
 				{
-					string compare_cube_name=GetUName(node);
-					if (compare_cube_name.ToUpper()==cube_field.ToUpper())
+					string compare_uname=GetUName(node);
+					if (compare_uname.ToUpper()==cube_field.ToUpper())
 					{
 						return node;
 					}
 				}
 				foreach(TreeNode node2 in node.Nodes)
 				{
-					string compare_cube_name=GetUName(node2);
-					if (compare_cube_name.ToUpper()==cube_field.ToUpper())
+					string compare_uname=GetUName(node2);
+					if (compare_uname.ToUpper()==cube_field.ToUpper())
 					{
 						return node2;
 					}
@@ -1595,8 +1594,7 @@ namespace MagicCells
 			{
 				return null;
 			}
-			string fulllevelname=cube_field;
-			string[] uname_list=fulllevelname.Split('.');
+			string[] uname_list=cube_field.Split('.');
 			string level_name="";
 			if (uname_list.Length>0)
 			{
@@ -1619,16 +1617,16 @@ namespace MagicCells
 			{
 				if (node.SelectedImageIndex==2)
 				{
-					string compare_cube_name=GetUName(node);
-					if (compare_cube_name.ToUpper()==cube_field.ToUpper())
+					string compare_uname=GetUName(node);
+					if (compare_uname.ToUpper()==cube_field.ToUpper())
 					{
 						return node;
 					}
 				}				
 				foreach(TreeNode node2 in node.Nodes)
 				{
-					string compare_cube_name=GetUName(node2);
-					if (compare_cube_name.ToUpper()==cube_field.ToUpper())
+					string compare_uname=GetUName(node2);
+					if (compare_uname.ToUpper()==cube_field.ToUpper())
 					{
 						foreach (TreeNode node3 in node2.Nodes)
 						{
@@ -1648,8 +1646,8 @@ namespace MagicCells
 
 		private void ReadReport(string report,bool custom)
 		{
-			MagicReport report2=new MagicReport();
-			report2.ReadReport(this,report,custom);
+			MagicReport magicReport=new MagicReport();
+			magicReport.ReadReport(this,report,custom);
 		}
 
 		private void comboTemplate_SelectedIndexChanged(object sender, System.EventArgs e)
