@@ -15,7 +15,7 @@ namespace MagicCells
 
         private void InitializeComponent()
         {
-            this.QualityType = new System.Windows.Forms.ComboBox();
+            this.QualifyType = new System.Windows.Forms.ComboBox();
             this.Measures = new System.Windows.Forms.ComboBox();
             this.Value = new System.Windows.Forms.TextBox();
             this.closeButton = new System.Windows.Forms.Button();
@@ -28,14 +28,14 @@ namespace MagicCells
             this.checkBoxSubtotals = new System.Windows.Forms.CheckBox();
             this.SuspendLayout();
             // 
-            // QualityType
+            // QualifyType
             // 
-            this.QualityType.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.QualityType.FormattingEnabled = true;
-            this.QualityType.Location = new System.Drawing.Point(12, 27);
-            this.QualityType.Name = "QualityType";
-            this.QualityType.Size = new System.Drawing.Size(154, 21);
-            this.QualityType.TabIndex = 0;
+            this.QualifyType.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.QualifyType.FormattingEnabled = true;
+            this.QualifyType.Location = new System.Drawing.Point(12, 27);
+            this.QualifyType.Name = "QualifyType";
+            this.QualifyType.Size = new System.Drawing.Size(154, 21);
+            this.QualifyType.TabIndex = 0;
             // 
             // Measures
             // 
@@ -157,7 +157,7 @@ namespace MagicCells
             this.Controls.Add(this.closeButton);
             this.Controls.Add(this.Value);
             this.Controls.Add(this.Measures);
-            this.Controls.Add(this.QualityType);
+            this.Controls.Add(this.QualifyType);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
@@ -172,7 +172,7 @@ namespace MagicCells
             this.PerformLayout();
         }
 
-        private System.Windows.Forms.ComboBox QualityType;
+        private System.Windows.Forms.ComboBox QualifyType;
         private System.Windows.Forms.ComboBox Measures;
         private System.Windows.Forms.TextBox Value;
         private System.Windows.Forms.Button closeButton;

@@ -29,7 +29,7 @@ namespace MagicCells
         {
             this.InitializeComponent();
             this.filterCombo = combo;
-            this.QualityType.SelectedValueChanged += new EventHandler(this.QualityType_SelectedValueChanged);
+            this.QualifyType.SelectedValueChanged += new EventHandler(this.QualifyType_SelectedValueChanged);
             this.Measures.SelectedIndexChanged += new EventHandler(this.Measures_SelectedIndexChanged);
             this.QualifyLevel.SelectedIndexChanged += new EventHandler(this.QualifyLevel_SelectedIndexChanged);
             this.Value.TextChanged += new EventHandler(this.Value_TextChanged);
@@ -123,12 +123,12 @@ namespace MagicCells
 
             // Index 0 means no qualification; GetTitle and the type handler test for that index,
             // so it must stay first.
-            this.QualityType.Items.Clear();
-            this.QualityType.Items.Add(ThisAddIn.str("Geen Kwalificatie"));
-            this.QualityType.Items.Add("TopCount");
-            this.QualityType.Items.Add("TopSum");
-            this.QualityType.Items.Add("BottomCount");
-            this.QualityType.Items.Add("Filter");
+            this.QualifyType.Items.Clear();
+            this.QualifyType.Items.Add(ThisAddIn.str("Geen Kwalificatie"));
+            this.QualifyType.Items.Add("TopCount");
+            this.QualifyType.Items.Add("TopSum");
+            this.QualifyType.Items.Add("BottomCount");
+            this.QualifyType.Items.Add("Filter");
 
             // Level, measure and operator are restored before the type so the type handler finds
             // them set and does not replace them with defaults. qualifytypeIndex starts at 0, so a
@@ -136,7 +136,7 @@ namespace MagicCells
             this.QualifyLevel.SelectedIndex = this.qualifylevelIndex;
             this.Measures.SelectedIndex = this.measureIndex;
             this.QualifyOperator.SelectedIndex = this.qualifyoperatorIndex;
-            this.QualityType.SelectedIndex = this.qualifytypeIndex;
+            this.QualifyType.SelectedIndex = this.qualifytypeIndex;
 
         }
 
@@ -202,21 +202,21 @@ namespace MagicCells
             return title;
         }
 
-        private void QualityType_SelectedValueChanged(object sender, EventArgs e)
+        private void QualifyType_SelectedValueChanged(object sender, EventArgs e)
         {
-            this.qualifytypeIndex = this.QualityType.SelectedIndex;
-            Object obj =  this.QualityType.Items[this.QualityType.SelectedIndex];
-            this.qualifyType = obj.ToString();
+            this.qualifytypeIndex = this.QualifyType.SelectedIndex;
+            Object typeItem =  this.QualifyType.Items[this.QualifyType.SelectedIndex];
+            this.qualifyType = typeItem.ToString();
             // The filter combo gets the chosen type as its only item, so it shows the current
             // rule.
             this.filterCombo.combo.Items.Clear();
-            this.filterCombo.combo.Items.Add(obj);
+            this.filterCombo.combo.Items.Add(typeItem);
             this.filterCombo.combo.SelectedIndex = 0;
 
             // Clearing the selections and the text fires their handlers, which set the index
             // fields to -1 and qualifyValue to empty. qualifyType becomes empty so no type is
             // stored; the mirrored combo still shows the localized text.
-            if (this.QualityType.SelectedIndex == 0)
+            if (this.QualifyType.SelectedIndex == 0)
             {
                 this.Measures.SelectedIndex = -1;
                 this.Measures.Enabled = false;

@@ -206,28 +206,28 @@ namespace MagicCells
                     {
                         String caption = reader.GetAttribute("name");
 
-                        UIComponents.XPPanel xPPanel1 = new UIComponents.XPPanel();
-                        xPPanel1.Caption = caption;
-                        xPPanel1.PanelState = UIComponents.XPPanelState.Collapsed;
-                        xPPanel1.AutoSize = true;
+                        UIComponents.XPPanel categoryPanel = new UIComponents.XPPanel();
+                        categoryPanel.Caption = caption;
+                        categoryPanel.PanelState = UIComponents.XPPanelState.Collapsed;
+                        categoryPanel.AutoSize = true;
 
                         UIComponents.ItemLayoutPanel itemLayoutPanel = new UIComponents.ItemLayoutPanel();
                         itemLayoutPanel.Dock = DockStyle.Fill;
                         itemLayoutPanel.AutoSize = true;
-                        xPPanel1.Controls.Add(itemLayoutPanel);
-                        xPPanel1.Dock = DockStyle.Fill;
+                        categoryPanel.Controls.Add(itemLayoutPanel);
+                        categoryPanel.Dock = DockStyle.Fill;
 
                         // Glyph indices 0 and 1 (collapsed) and 2 and 3 (expanded) refer to the
                         // four images in purpleGlyphsImageSet, matching the settings panel.
-                        xPPanel1.CollapsedGlyphs.ImageSet = this.purpleGlyphsImageSet;
-                        xPPanel1.CollapsedGlyphs.Highlight = 1;
-                        xPPanel1.CollapsedGlyphs.Normal = 0;
-                        xPPanel1.CollapsedGlyphs.Pressed = 1;
-                        xPPanel1.ExpandedGlyphs.ImageSet = this.purpleGlyphsImageSet;
-                        xPPanel1.ExpandedGlyphs.Highlight = 3;
-                        xPPanel1.ExpandedGlyphs.Normal = 2;
-                        xPPanel1.ExpandedGlyphs.Pressed = 3;
-                        xPPanel1.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Bold);
+                        categoryPanel.CollapsedGlyphs.ImageSet = this.purpleGlyphsImageSet;
+                        categoryPanel.CollapsedGlyphs.Highlight = 1;
+                        categoryPanel.CollapsedGlyphs.Normal = 0;
+                        categoryPanel.CollapsedGlyphs.Pressed = 1;
+                        categoryPanel.ExpandedGlyphs.ImageSet = this.purpleGlyphsImageSet;
+                        categoryPanel.ExpandedGlyphs.Highlight = 3;
+                        categoryPanel.ExpandedGlyphs.Normal = 2;
+                        categoryPanel.ExpandedGlyphs.Pressed = 3;
+                        categoryPanel.Font = new System.Drawing.Font("Microsoft Sans Serif", 10F, System.Drawing.FontStyle.Bold);
 
                         reader.ReadStartElement("reportcluster");
                         while (reader.IsStartElement("report"))
@@ -264,7 +264,7 @@ namespace MagicCells
                                 ll.Links[0].Tag = ll;
                                 ll.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(ll_LinkClicked);
                                 MagicPanelProperty mpp = new MagicPanelProperty();
-                                mpp.panel = xPPanel1;
+                                mpp.panel = categoryPanel;
                                 mpp.itemLayoutPanel = itemLayoutPanel;
                                 mpp.linkLabel = ll;
                                 mpp.category = caption;
@@ -286,8 +286,8 @@ namespace MagicCells
                         // A category is shown only if at least one named report was found in it.
                         if(itemLayoutPanel.Controls.Count > 0)
                         {
-                            this.xpPanelGroup.Controls.Add(xPPanel1);
-                            panels.Add(xPPanel1);
+                            this.xpPanelGroup.Controls.Add(categoryPanel);
+                            panels.Add(categoryPanel);
                         }
                        
                     }
@@ -328,21 +328,19 @@ namespace MagicCells
             // the report.
             if (e.Button == MouseButtons.Right)
                 return;
-            int pos = 0;
             try
             {
                 // A non-null result means the active cell already lies inside a report area. The
                 // user must agree to delete that report first, or nothing is loaded.
-                MagicSheetArea shtach = Globals.ThisAddIn.ManageVisibility(
+                MagicSheetArea area = Globals.ThisAddIn.ManageVisibility(
                     Globals.ThisAddIn.Application.ActiveCell, false);
-                if (shtach != null)
+                if (area != null)
                 {
-                    if (MessageBox.Show(ThisAddIn.str("Rapport \"") + shtach.name + ThisAddIn.str("\" bevindt zich reeds in dit (rij)gebied.\nDit rapport zal verwijderd worden.\n\"") + shtach.name + ThisAddIn.str("\" verwijderen ?"), ThisAddIn.str("Opgelet"), 
+                    if (MessageBox.Show(ThisAddIn.str("Rapport \"") + area.name + ThisAddIn.str("\" bevindt zich reeds in dit (rij)gebied.\nDit rapport zal verwijderd worden.\n\"") + area.name + ThisAddIn.str("\" verwijderen ?"), ThisAddIn.str("Opgelet"), 
                         MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
                         return;
-                    Globals.ThisAddIn.DelSheetArea(shtach);
+                    Globals.ThisAddIn.DelSheetArea(area);
                 }
-                pos++;
 				
 				// A fresh connection is built from the current settings on every click, so a
 				// server or database change made in the pane applies to the next report opened.

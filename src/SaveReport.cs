@@ -63,16 +63,16 @@ namespace MagicCells
           {
               global::MagicCells.Properties.Settings settings = new global::MagicCells.Properties.Settings();
 
-              XmlReaderSettings ReadSettings = new XmlReaderSettings();
-              ReadSettings.IgnoreWhitespace = true;
-              ReadSettings.IgnoreComments = true;
+              XmlReaderSettings readerSettings = new XmlReaderSettings();
+              readerSettings.IgnoreWhitespace = true;
+              readerSettings.IgnoreComments = true;
               // With CloseInput set, closing the reader also closes the reports.xml file it
               // opened.
-              ReadSettings.CloseInput = true;
+              readerSettings.CloseInput = true;
 
               this.comboReport.Text = this.report;
               XmlDocument doc = new XmlDocument();
-              XmlReader reader = XmlReader.Create(settings.location + "\\Reports.xml", ReadSettings);
+              XmlReader reader = XmlReader.Create(settings.location + "\\Reports.xml", readerSettings);
               doc.Load(reader);
 
               System.Xml.XPath.XPathNavigator nav = doc.CreateNavigator();
@@ -170,12 +170,12 @@ namespace MagicCells
 
               global::MagicCells.Properties.Settings settings = new global::MagicCells.Properties.Settings();
 
-              XmlReaderSettings ReadSettings = new XmlReaderSettings();
-              ReadSettings.IgnoreWhitespace = true;
-              ReadSettings.IgnoreComments = true;
-              ReadSettings.CloseInput = true;
+              XmlReaderSettings readerSettings = new XmlReaderSettings();
+              readerSettings.IgnoreWhitespace = true;
+              readerSettings.IgnoreComments = true;
+              readerSettings.CloseInput = true;
 
-              XmlReader reader = XmlReader.Create(settings.location + "\\Reports.xml", ReadSettings);
+              XmlReader reader = XmlReader.Create(settings.location + "\\Reports.xml", readerSettings);
 
               // Streams the file and expects each report to hold a name element followed directly
               // by a cube element. Only the first cluster with the typed name is read; with no

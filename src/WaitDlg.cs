@@ -22,7 +22,7 @@ namespace MagicCells
         {
         }
         
-        public void Show(int w, string text)
+        public void Show(int hwnd, string text)
         {
             labelWait.Text = text;
             if (xlWindow != null)
@@ -31,7 +31,7 @@ namespace MagicCells
                 this.Hide(); 
             }
             xlWindow = new NativeWindow();
-            xlWindow.AssignHandle((IntPtr)w);
+            xlWindow.AssignHandle((IntPtr)hwnd);
             // Owned by the host window, so it stays above it.
             base.Show(xlWindow);
             this.Refresh();

@@ -191,7 +191,7 @@ namespace MagicCells.Tests
             {
                 FilterCombo qualify = area.magicCells.magicQualify;
                 Host.Call(qualify, "comboDropDown", qualify.combo, EventArgs.Empty);
-                Host.Field<ComboBox>(qualify.qualifyDlg, "QualityType").SelectedIndex = 1;   // TopCount
+                Host.Field<ComboBox>(qualify.qualifyDlg, "QualifyType").SelectedIndex = 1;   // TopCount
                 Host.Field<ComboBox>(qualify.qualifyDlg, "QualifyLevel").SelectedIndex = 1;  // Category
                 Host.Field<TextBox>(qualify.qualifyDlg, "Value").Text = "2";
                 Host.Field<CheckBox>(qualify.qualifyDlg, "checkBoxSubtotals").Checked = true;
