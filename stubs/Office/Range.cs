@@ -267,7 +267,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         readonly Range r;
         internal Borders(Range r) { this.r = r; }
-        public Border this[XlBordersIndex Index] => new Border(r, (int)Index);
+        public Border this[XlBordersIndex Index] => new Border(r, Index);
     }
 
     /// <summary>
@@ -277,24 +277,26 @@ namespace Microsoft.Office.Interop.Excel
     public class Border
     {
         readonly Range r;
-        readonly int i;
-        internal Border(Range r, int i) { this.r = r; this.i = i; }
+        readonly XlBordersIndex index;
+        internal Border(Range r, XlBordersIndex index) { this.r = r; this.index = index; }
 
         BorderFmt Read()
         {
             Rect a = r.Areas[0];
-            return r.Sheet.Eff(i == 9 ? a.R2 : a.R1, i == 10 ? a.C2 : a.C1).Borders[i == 11 ? 10 : i == 12 ? 9 : i];
+            return r.Sheet.Eff(index == XlBordersIndex.xlEdgeBottom ? a.R2 : a.R1, index == XlBordersIndex.xlEdgeRight ? a.C2 : a.C1)
+                .Borders[(int)(index == XlBordersIndex.xlInsideVertical ? XlBordersIndex.xlEdgeRight : index == XlBordersIndex.xlInsideHorizontal ? XlBordersIndex.xlEdgeBottom : index)];
         }
 
         void Write(Action<BorderFmt[], int> set)
         {
             r.SetFmt((f, row, col, a) =>
             {
-                if (i == 5 || i == 6 || i == 7 && col == a.C1 || i == 8 && row == a.R1 || i == 9 && row == a.R2 || i == 10 && col == a.C2) set(f.Borders, i);
-                if (i == 11 && col > a.C1) set(f.Borders, 7);
-                if (i == 11 && col > 0 && col < a.C2) set(f.Borders, 10);
-                if (i == 12 && row > a.R1) set(f.Borders, 8);
-                if (i == 12 && row > 0 && row < a.R2) set(f.Borders, 9);
+                if (index == XlBordersIndex.xlDiagonalDown || index == XlBordersIndex.xlDiagonalUp || index == XlBordersIndex.xlEdgeLeft && col == a.C1 || index == XlBordersIndex.xlEdgeTop && row == a.R1
+                    || index == XlBordersIndex.xlEdgeBottom && row == a.R2 || index == XlBordersIndex.xlEdgeRight && col == a.C2) set(f.Borders, (int)index);
+                if (index == XlBordersIndex.xlInsideVertical && col > a.C1) set(f.Borders, (int)XlBordersIndex.xlEdgeLeft);
+                if (index == XlBordersIndex.xlInsideVertical && col > 0 && col < a.C2) set(f.Borders, (int)XlBordersIndex.xlEdgeRight);
+                if (index == XlBordersIndex.xlInsideHorizontal && row > a.R1) set(f.Borders, (int)XlBordersIndex.xlEdgeTop);
+                if (index == XlBordersIndex.xlInsideHorizontal && row > 0 && row < a.R2) set(f.Borders, (int)XlBordersIndex.xlEdgeBottom);
             });
         }
 
