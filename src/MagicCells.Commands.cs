@@ -555,12 +555,18 @@ namespace MagicCells
                 {
                     DrillQuery newdq = SearchNode(dq);
                     if (newdq != null)
+                    {
+                        // The drill is built again under the area's current filters and qualify.
+                        MagicNodeData tag = (MagicNodeData)newdq.node.Tag;
+                        MagicRow rowstag = magicRows[tag.magicRowNr];
+                        newdq.query = dq.query = CreateDrillDownQuery(tag.memberDimension, rowstag.hierarchy, rowstag.level.LevelNumber, newdq.levelnr);
                         if (Execute(newdq.query))
                         {
                             ShowCellSet(newdq.node, newdq.levelnr,
                                 newdq.r_index, newdq.c_index);
                             dq.range = drillrange;
                         }
+                    }
                 }
                 busy = false;
                 refreshing = false;

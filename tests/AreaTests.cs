@@ -105,7 +105,7 @@ namespace MagicCells.Tests
         [Fact]
         public void RefreshCopyRemove_FromTheCellMenu()
         {
-            MagicSheetArea area = Reports.Generate(Reports.Open("Area Menu", Reports.Xml(Reports.Customer, "Country", Reports.Quantity)));
+            MagicSheetArea area = Reports.Generate(Reports.Open("Area Menu", Reports.Xml(Reports.Customer, "Country", Reports.Quantity, page: Reports.Filter(Reports.Date, "Periode"))));
             Excel.Worksheet sheet = Host.Run(() => (Excel.Worksheet)Host.App.ActiveSheet);
             Host.Run(() => Host.App.DoubleClick(Host.Cell("B3")));
             const string shown = "(All)|Country|City|Quantity\nAll|||1920\n|Netherlands||721\n||Amsterdam|260\n||Rotterdam|236\n"
@@ -131,7 +131,21 @@ namespace MagicCells.Tests
             Standard(Host.Cell("D4"), "250");
             Assert.Equal("1 1 0 0", string.Join(" ", new[] { "D4", "D6", "D8", "D9" }.Select(a => Host.Run(() => Host.Cell(a).FormatConditions.Count))));
 
-            Host.Run(() => Host.App.ActivateSheet(sheet));
+            // Refresh replays both drills under the filter chosen since: 2024.
+            Host.Run(() =>
+            {
+                FilterCombo period = Host.Field<System.Collections.ObjectModel.Collection<FilterCombo>>(area, "filters")[1];
+                Host.Call(period, "comboDropDown", period.combo, EventArgs.Empty);
+                TreeView dates = Host.Field<TreeView>(period, "tv");
+                dates.Nodes[0].Expand();
+                dates.Nodes[0].Nodes[1].Checked = true;
+                dates.FindForm().Hide();
+                Host.App.ActivateSheet(sheet);
+            });
+            Menu(Host.Cell("B3"), "Rapport verversen");
+            Assert.Equal("(All)|Country|City|Quantity\nAll|||1086\n|Netherlands||416\n||Amsterdam|126\n||Rotterdam|136\n||Utrecht|154\n"
+                + "|Belgium||194\n||Brussels|107\n||Antwerp|87\n|Germany||410\n|France||66\n|||", Rows(12, 4));
+
             Menu(Host.Cell("B3"), "Rapport verwijderen");
             Assert.Equal("|||\n|||", Rows(2, 4));
             Host.Run(() => Host.App.RightClick(Host.Cell("B3")));
